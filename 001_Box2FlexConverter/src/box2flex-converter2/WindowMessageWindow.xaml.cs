@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+
+namespace Box2FlexConverter
+{
+    /// <summary>
+    /// Interaction logic for RiskyReferenceForm.xaml
+    /// </summary>
+    public partial class RiskyReferenceForm : Window
+    {
+        public RiskyReferenceForm(List<RiskyReference> allrefs)
+        {
+            InitializeComponent();
+            listViewMessageWindow.ItemsSource = allrefs;
+        }
+
+        private void listViewMessageWindow_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            lblAnalysis.Text = string.Empty;
+            if(listViewMessageWindow.SelectedItem != null && listViewMessageWindow.SelectedItem is RiskyReference)
+            {
+                RiskyReference rr = listViewMessageWindow.SelectedItem as RiskyReference;
+                if (!string.IsNullOrEmpty(rr.Analysis))
+                {
+                    splitter.Visibility = Visibility.Visible;
+                    lblAnalysis.Visibility = Visibility.Visible;
+                    lblAnalysis.Text = rr.Analysis;
+                    
+                }
+                
+            }
+        }
+    }
+}
