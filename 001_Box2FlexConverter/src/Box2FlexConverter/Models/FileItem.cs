@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Xml;
-using Box2FlexConverter.CodeGen;
-using Box2FlexConverter.Models;
 
 namespace Box2FlexConverter
 {

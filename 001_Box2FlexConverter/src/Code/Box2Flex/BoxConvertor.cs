@@ -1,4 +1,4 @@
-using Box2FlexConverter.Framework;
+using Framework;
 using System;
 using System.Collections.Generic;
 using System.IO;
