@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using XMLMerger;
+using Box2FlexConverter;
 
 namespace XMLMerger
 {

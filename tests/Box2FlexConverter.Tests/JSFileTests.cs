@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Box2FlexConverter.Tests
+{
+    public class JSFileTests : IDisposable
+    {
+        private const string FormJS = @"function addWidgetsfrmHome() {
+    var hbox1 = new kony.ui.Box({
+        ""id"": ""hbox1"",
+        ""isVisible"": true,
+        ""orientation"": constants.BOX_LAYOUT_HORIZONTAL
+    }, {
+        ""containerWeight"": 100,
+        ""widgetAlignment"": constants.WIDGET_ALIGN_TOP_LEFT
+    }, {});
+    var lbl1 = new kony.ui.Label({
+        ""id"": ""lbl1"",
+        ""isVisible"": true
+    }, {
+        ""containerWeight"": 50,
+        ""widgetAlignment"": constants.WIDGET_ALIGN_MIDDLE_RIGHT
+    }, {});
+    var btn1 = new kony.ui.Button({
+        ""id"": ""btn1""
+    }, {
+        ""widgetAlignment"": constants.WIDGET_ALIGN_BOTTOM_CENTER
+    }, {});
+    hbox1.add(lbl1, btn1);
+    frmHome.add(hbox1);
+};
+function frmHomeGlobals() {
+    frmHome = new kony.ui.Form2({
+        ""id"": ""frmHome"",
+        ""addWidgets"": addWidgetsfrmHome
+    }, {}, {});
+};";
+
+        private readonly string file = Path.Combine(Path.GetTempPath(), "frmHome" + Guid.NewGuid().ToString("N") + ".js");
+
+        public void Dispose()
+        {
+            File.Delete(file);
+        }
+
+        private JSFile Parse()
+        {
+            File.WriteAllText(file, FormJS);
+            JSFile jsFile = new JSFile(new FileInfo(file));
+            jsFile.Parse();
+            return jsFile;
+        }
+
+        [Fact]
+        public void ParseBuildsTheWidgetTreeFromConstructorsAndAddCalls()
+        {
+            JSFile jsFile = Parse();
+
+            Assert.Equal(4, jsFile.AllWidgetCtors.Count);
+            CodeWidget form = Assert.Single(jsFile.RootWidgetCtors.Values);
+            Assert.Equal("frmHome", form.ID);
+            Assert.Equal("kony.ui.Form2", form.Type);
+            Assert.Equal(new[] { "hbox1" }, form.Children.ConvertAll(x => x.ID));
+            CodeWidget hbox = form.Children[0];
+            Assert.Equal("hbox1", hbox.ObjectName);
+            Assert.Same(form, hbox.Parent);
+            Assert.Equal(new[] { "lbl1", "btn1" }, hbox.Children.ConvertAll(x => x.ID));
+            Assert.Equal(1, hbox.Children[1].OldIndex);
+            Assert.False(jsFile.IsTemplateFile);
+        }
+
+        [Fact]
+        public void WidgetKindsAndAlignmentsComeFromTheConstructors()
+        {
+            JSFile jsFile = Parse();
+            CodeWidget form = jsFile.AllWidgetCtors.Find(x => x.ID == "frmHome");
+            CodeWidget hbox = jsFile.AllWidgetCtors.Find(x => x.ID == "hbox1");
+            CodeWidget lbl = jsFile.AllWidgetCtors.Find(x => x.ID == "lbl1");
+            CodeWidget btn = jsFile.AllWidgetCtors.Find(x => x.ID == "btn1");
+
+            Assert.True(form.IsForm && form.IsContainer && !form.IsChildContainer);
+            Assert.True(hbox.IsHBox && hbox.IsHorizontalContainer && !hbox.IsVerticalContainer);
+            Assert.True(hbox.IsChildContainer && hbox.IsContainer);
+            Assert.True(hbox.IsLeftAligned && hbox.IsTopAligned);
+            Assert.False(lbl.IsContainer);
+            Assert.Equal(50, lbl.containerWeight);
+            Assert.True(lbl.IsRightAligned && lbl.IsVerticallyCenterAligned);
+            Assert.False(lbl.IsLeftAligned || lbl.IsTopAligned);
+            Assert.True(btn.IsHorizontallyCenterAligned && btn.IsBottomAligned);
+        }
+
+        [Fact]
+        public void WidgetsInsideAFlexContainerNeedNoConversion()
+        {
+            JSFile jsFile = Parse();
+            CodeWidget form = jsFile.RootWidgetCtors["frmHome"];
+            CodeWidget hbox = jsFile.AllWidgetCtors.Find(x => x.ID == "hbox1");
+
+            form.SetIsConversionRequired();
+            Assert.True(jsFile.AllWidgetCtors.TrueForAll(x => x.IsConversionRequired));
+
+            hbox.Type = "kony.ui.FlexContainer";
+            form.SetIsConversionRequired();
+            Assert.True(form.IsConversionRequired);
+            Assert.False(hbox.IsConversionRequired);
+            Assert.False(jsFile.AllWidgetCtors.Find(x => x.ID == "lbl1").IsConversionRequired);
+        }
+    }
+}
