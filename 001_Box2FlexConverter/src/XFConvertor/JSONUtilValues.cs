@@ -9,6 +9,9 @@ namespace Box2FlexConverter
 {
     partial class JSONUtil
     {
+        // A number as JSON writes it
+        private static readonly Regex jsonNumber = new Regex(@"^-?(0|[1-9][0-9]*)(\.[0-9]+)?([eE][+-]?[0-9]+)?$");
+
         /// <summary>
         /// The JSON text of the value of a property of the widget node, as GetNodeInfo and getObjectValue
         /// write it after the property name.
@@ -171,7 +174,7 @@ namespace Box2FlexConverter
                             text = content.ToString().Trim();
                         if (string.IsNullOrEmpty(text))
                             return "null";
-                        if (Regex.IsMatch(text, @"^-?(0|[1-9][0-9]*)(\.[0-9]+)?([eE][+-]?[0-9]+)?$"))
+                        if (jsonNumber.IsMatch(text))
                             return text;
                         return JsonConvert.ToString(text);
 
@@ -227,7 +230,7 @@ namespace Box2FlexConverter
                 return "null";
             if (trimmed == "true" || trimmed == "false")
                 return trimmed;
-            if (Regex.IsMatch(trimmed, @"^-?(0|[1-9][0-9]*)(\.[0-9]+)?([eE][+-]?[0-9]+)?$"))
+            if (jsonNumber.IsMatch(trimmed))
                 return trimmed;
             if (trimmed.StartsWith("[") || trimmed.StartsWith("{"))
             {
