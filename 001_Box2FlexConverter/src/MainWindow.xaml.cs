@@ -125,7 +125,6 @@ namespace Box2FlexConverter
                 }
                 conversionResults.Children.Add(fileNode);
             }
-            AppSharedData.AllReports = CreateReports();
             return converted;
         }
 
@@ -241,6 +240,8 @@ namespace Box2FlexConverter
             Cursor = System.Windows.Input.Cursors.Wait;
             bool converted = Convert();
             Cursor = null;
+            // A conversion is saved once
+            btnSave.IsEnabled = true;
             tvResults.ExpandAll();
             if (!converted)
                 MessageBox.Show("The conversion failed; see the log.", Title);
@@ -264,7 +265,6 @@ namespace Box2FlexConverter
                             + " and the new project in " + Path.Combine(AppSettings.Settings.jsTargetFolder, AppSettings.Settings.newEclipseProjectName), Title);
                     });
                 });
-                DelegateLauncher.RunAsyncOnUI(() => { btnSave.IsEnabled = true; });
             });
         }
 
@@ -356,11 +356,13 @@ namespace Box2FlexConverter
 
         private void btnReports_Click(object sender, RoutedEventArgs e)
         {
-            if (AppSharedData.AllReports == null)
+            if (conversionResults.Children.Count == 0)
             {
                 MessageBox.Show("Convert first.", Title);
                 return;
             }
+            // Counted now, so that the matches made since the conversion show
+            AppSharedData.AllReports = CreateReports();
             new ReportsPage(AppSharedData.AllReports) { Owner = this }.ShowDialog();
         }
 

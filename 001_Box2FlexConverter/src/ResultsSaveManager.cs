@@ -213,6 +213,7 @@ namespace Box2FlexConverter
                 string path = AppSettings.Settings.sourceEclipseProjectPath;
                 string projectName = AppSettings.Settings.newEclipseProjectName;
                 string newFilePath = AppSettings.Settings.jsTargetFolder + Path.DirectorySeparatorChar + projectName + Path.DirectorySeparatorChar + "unmatcheddata.txt";
+                Directory.CreateDirectory(Path.GetDirectoryName(newFilePath));
                 File.WriteAllText(newFilePath, AppSharedData.UnMatchedXMLData);
             }
         }

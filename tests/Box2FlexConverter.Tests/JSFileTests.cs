@@ -27,8 +27,12 @@ namespace Box2FlexConverter.Tests
     }, {
         ""widgetAlignment"": constants.WIDGET_ALIGN_BOTTOM_CENTER
     }, {});
+    var scroll1 = new kony.ui.ScrollBox({
+        ""id"": ""scroll1"",
+        ""scrollDirection"": constants.SCROLLBOX_SCROLL_VERTICAL
+    }, {}, {});
     hbox1.add(lbl1, btn1);
-    frmHome.add(hbox1);
+    frmHome.add(hbox1, scroll1);
 };
 function frmHomeGlobals() {
     frmHome = new kony.ui.Form2({
@@ -57,11 +61,11 @@ function frmHomeGlobals() {
         {
             JSFile jsFile = Parse();
 
-            Assert.Equal(4, jsFile.AllWidgetCtors.Count);
+            Assert.Equal(5, jsFile.AllWidgetCtors.Count);
             CodeWidget form = Assert.Single(jsFile.RootWidgetCtors.Values);
             Assert.Equal("frmHome", form.ID);
             Assert.Equal("kony.ui.Form2", form.Type);
-            Assert.Equal(new[] { "hbox1" }, form.Children.ConvertAll(x => x.ID));
+            Assert.Equal(new[] { "hbox1", "scroll1" }, form.Children.ConvertAll(x => x.ID));
             CodeWidget hbox = form.Children[0];
             Assert.Equal("hbox1", hbox.ObjectName);
             Assert.Same(form, hbox.Parent);
@@ -88,6 +92,8 @@ function frmHomeGlobals() {
             Assert.True(lbl.IsRightAligned && lbl.IsVerticallyCenterAligned);
             Assert.False(lbl.IsLeftAligned || lbl.IsTopAligned);
             Assert.True(btn.IsHorizontallyCenterAligned && btn.IsBottomAligned);
+            CodeWidget scroll = jsFile.AllWidgetCtors.Find(x => x.ID == "scroll1");
+            Assert.True(scroll.IsScrollBox && scroll.IsSCROLLBOX_SCROLL_VERTICAL && !scroll.IsSCROLLBOX_SCROLL_HORIZONTAL);
         }
 
         [Fact]

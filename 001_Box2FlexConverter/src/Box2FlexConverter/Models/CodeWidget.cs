@@ -173,7 +173,11 @@ namespace Box2FlexConverter
             clone.CollectionChanged = null;
             XmlWidget xmlClone = clone as XmlWidget;
             if (xmlClone != null && xmlClone.XmlNode != null)
+            {
+                // The clone reads its node fields from its own copy of the node
                 xmlClone.XmlNode = xmlClone.XmlNode.CloneNode(true);
+                xmlClone.Initialize();
+            }
             SMXmlWidget smWidget = this as SMXmlWidget;
             if (smWidget != null)
                 smWidget.ClonePositionalAndDimensionalProperties((SMXmlWidget)clone);
@@ -223,13 +227,13 @@ namespace Box2FlexConverter
         #region Widget kinds (.kl names here; JSWidget and SMXmlWidget override them)
         public virtual bool IsForm { get; set; }
         public virtual bool IsPopup { get; set; }
-        public virtual bool IsBox { get { return oldType == "kBox"; } }
+        public virtual bool IsBox { get { return oldType == "khBox" || oldType == "kvBox"; } }
         public virtual bool IsHBox { get { return IsBox && orientation == HORIZONTAL; } }
         public virtual bool IsVBox { get { return (IsBox && orientation != HORIZONTAL) || IsTab; } }
         public virtual bool IsScrollBox { get { return oldType == "kScrollBox"; } }
         public virtual bool IsTabPane { get { return oldType == "kTabPane"; } }
         public virtual bool IsTab { get { return oldType == "kTab"; } }
-        public virtual bool IsSegment { get { return oldType == "kSegmentedUI2" || oldType == "kSegmentedUI" || oldType == "kSegment"; } }
+        public virtual bool IsSegment { get { return oldType == "kSegment2"; } }
         public virtual bool IsBoxOrTab { get { return IsBox || IsTab; } }
 
         // Scroll directions: .sm codes 1-4, .kl names, or the constants' names

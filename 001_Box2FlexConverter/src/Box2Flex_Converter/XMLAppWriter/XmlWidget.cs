@@ -418,15 +418,15 @@ namespace Box2FlexConverter
 
                 if (!string.IsNullOrEmpty(newtype))
                 {
-                    if (newtype == "lordevel.ui.FlexForm")
+                    if (newtype == "kony.ui.FlexForm")
                     {
                         XmlNode.Attributes["xsi:type"].Value = "kScrollFlexForm";
                     }
-                    else if (newtype == "lordevel.ui.FlexContainer")
+                    else if (newtype == "kony.ui.FlexContainer")
                     {
                         XmlNode.Attributes["xsi:type"].Value = "kFlex";
                     }
-                    else if (newtype == "lordevel.ui.FlexScrollContainer")
+                    else if (newtype == "kony.ui.FlexScrollContainer")
                     {
                         XmlNode.Attributes["xsi:type"].Value = "kScrollFlexContainer";
                     }
@@ -438,19 +438,19 @@ namespace Box2FlexConverter
 
                 if (directionNode != null && !string.IsNullOrEmpty(newScrollDirection))
                 {
-                    if (newScrollDirection == "lordevel.flex.SCROLL_HORIZONTAL")
+                    if (newScrollDirection == "kony.flex.SCROLL_HORIZONTAL")
                     {
                         directionNode.InnerText = "Horizontal";
                     }
-                    else if (newScrollDirection == "lordevel.flex.SCROLL_VERTICAL")
+                    else if (newScrollDirection == "kony.flex.SCROLL_VERTICAL")
                     {
                         directionNode.InnerText = "Vertical";
                     }
-                    else if (newScrollDirection == "lordevel.flex.SCROLL_BOTH")
+                    else if (newScrollDirection == "kony.flex.SCROLL_BOTH")
                     {
                         directionNode.InnerText = "Both";
                     }
-                    else if (newScrollDirection == "lordevel.flex.SCROLL_NONE")
+                    else if (newScrollDirection == "kony.flex.SCROLL_NONE")
                     {
                         directionNode.InnerText = "None";
                     }
@@ -462,15 +462,15 @@ namespace Box2FlexConverter
 
                 if (layoutTypeNode != null && !string.IsNullOrEmpty(newLayoutType))
                 {
-                    if (newLayoutType == "lordevel.flex.FREE_FORM")
+                    if (newLayoutType == "kony.flex.FREE_FORM")
                     {
                         layoutTypeNode.InnerText = "2";
                     }
-                    else if (newLayoutType == "lordevel.flex.FLOW_HORIZONTAL")
+                    else if (newLayoutType == "kony.flex.FLOW_HORIZONTAL")
                     {
                         layoutTypeNode.InnerText = "3";
                     }
-                    else if (newLayoutType == "lordevel.flex.FLOW_VERTICAL")
+                    else if (newLayoutType == "kony.flex.FLOW_VERTICAL")
                     {
                         layoutTypeNode.InnerText = "4";
                     }

@@ -772,12 +772,12 @@ namespace Framework
                     }
                 }
             }
-            if (this.Type.ToLower() == "lordevel.ui.form" || this.Type.ToLower() == "lordevel.ui.form2" || this.Type.ToLower() == "lordevel.ui.popup")
+            if (this.Type.ToLower() == "kony.ui.form" || this.Type.ToLower() == "kony.ui.form2" || this.Type.ToLower() == "kony.ui.popup")
             {
                 return false;
             }
 
-            if (this.Type.ToLower() == "lordevel.ui.box" || this.Type.ToLower() == "lordevel.ui.scrollbox" || this.Type.ToLower() == "lordevel.ui.segmentedui2" || this.Type.ToLower() == "lordevel.ui.segmentedui")
+            if (this.Type.ToLower() == "kony.ui.box" || this.Type.ToLower() == "kony.ui.scrollbox" || this.Type.ToLower() == "kony.ui.segmentedui2" || this.Type.ToLower() == "kony.ui.segmentedui")
             {
                 var groups = Children.GroupBy(x => x.Top).Where(grouping => grouping.Count() > 1).ToList();
                 if (groups.Count > 0)

@@ -268,6 +268,7 @@ namespace Box2FlexConverter
                         if (m.Success)
                         {
                             direction = m.Value;
+                            oldScrollDirection = direction.Remove(0, direction.IndexOf(".") + 1).Trim();
                         }
                     }
                     #endregion Scrolldirection
@@ -1060,19 +1061,19 @@ namespace Box2FlexConverter
             }
             if (newBasicConfig != null )
             {
-                if (newLayoutType == "kony.flex.SCROLL_HORIZONTAL")
+                if (newScrollDirection == "kony.flex.SCROLL_HORIZONTAL")
                 {
                     newBasicConfig = newBasicConfig.Replace(this.Direction, "\"scrollDirection\": kony.flex.SCROLL_HORIZONTAL");
                 }
-                else if (newLayoutType == "kony.flex.SCROLL_VERTICAL")
+                else if (newScrollDirection == "kony.flex.SCROLL_VERTICAL")
                 {
                     newBasicConfig = newBasicConfig.Replace(this.Direction, "\"scrollDirection\": kony.flex.SCROLL_VERTICAL");
                 }
-                else if (newLayoutType == "kony.flex.SCROLL_BOTH")
+                else if (newScrollDirection == "kony.flex.SCROLL_BOTH")
                 {
                     newBasicConfig = newBasicConfig.Replace(this.Direction, "\"scrollDirection\": kony.flex.SCROLL_BOTH");
                 }
-                else if (newLayoutType == "kony.flex.SCROLL_NONE")
+                else if (newScrollDirection == "kony.flex.SCROLL_NONE")
                 {
                     newBasicConfig = newBasicConfig.Replace(this.Direction, "\"scrollDirection\": kony.flex.SCROLL_NONE");
                 }

@@ -1,0 +1,43 @@
+using System.Xml;
+using Xunit;
+
+namespace Box2FlexConverter.Tests
+{
+    public class XmlWidgetTests
+    {
+        private const string KLForm = @"<form xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"">
+  <widget xsi:type=""khBox""><ID>hbox1</ID><orientation>constants.BOX_LAYOUT_HORIZONTAL</orientation><layoutType>0</layoutType></widget>
+  <widget xsi:type=""kvBox""><ID>vbox1</ID><orientation>constants.BOX_LAYOUT_VERTICAL</orientation></widget>
+  <widget xsi:type=""kSegment2""><ID>seg1</ID></widget>
+</form>";
+
+        private static XmlWidget Read(XmlDocument doc, int index)
+        {
+            XmlWidget widget = new XmlWidget(doc.DocumentElement.ChildNodes[index]);
+            widget.Initialize();
+            return widget;
+        }
+
+        [Fact]
+        public void KLBoxesAreTakenAsBoxesAndSavedAsFlex()
+        {
+            TestSettings.Initialize().ProjectType = BXProjectType.CONVBO;
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(KLForm);
+            XmlWidget hbox = Read(doc, 0);
+            XmlWidget vbox = Read(doc, 1);
+            XmlWidget segment = Read(doc, 2);
+
+            Assert.True(hbox.IsHBox && hbox.IsHorizontalContainer && hbox.IsChildContainer);
+            Assert.True(vbox.IsVBox && vbox.IsVerticalContainer && !vbox.IsHBox);
+            Assert.True(segment.IsSegment && !segment.IsBox);
+
+            hbox.NewType = "kony.ui.FlexContainer";
+            hbox.NewLayoutType = "kony.flex.FLOW_HORIZONTAL";
+            hbox.Prepare2Save();
+            Assert.Equal("kFlex", hbox.XmlNode.Attributes["xsi:type"].Value);
+            Assert.Equal("3", hbox.XmlNode.SelectSingleNode("layoutType").InnerText);
+            TestSettings.Initialize();
+        }
+    }
+}
