@@ -24,7 +24,7 @@ namespace Box2FlexConverter
             InitializeComponent();
 
             if (codewidget_ is XmlWidget)
-                selectedType = codewidget_.Type.ToLower().Remove(0, 1);
+                selectedType = codewidget_.IsBox ? "box" : codewidget_.IsSegment ? "segmentedui2" : codewidget_.Type.ToLower().Remove(0, 1);
             else
                 selectedType = codewidget_.Type.ToLower().Replace("kony.ui.", "");
             chkbxShowAllWidgets.IsChecked = false;
@@ -129,7 +129,7 @@ namespace Box2FlexConverter
         {
             String mytype = null;
             if (codewidget_ is XmlWidget)
-                mytype = codewidget_.Type.ToLower().Remove(0, 1);
+                mytype = codewidget_.IsBox ? "box" : codewidget_.IsSegment ? "segmentedui2" : codewidget_.Type.ToLower().Remove(0, 1);
             else
                 mytype = codewidget_.Type.ToLower().Replace("kony.ui.", "");
 
