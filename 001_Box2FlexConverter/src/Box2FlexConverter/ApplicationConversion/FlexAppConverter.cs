@@ -298,7 +298,7 @@ namespace Box2FlexConverter
                                                 var newClonedTemplate = CloneTemplate(foundWidget, listRowDuplicateTemplateIDs.Value[i]);
                                                 ClonedTemplates.Add(newClonedTemplate);
                                                 ClonedTemplateFolderNames.Add(templateFile);
-                                                if (listRowDuplicateTemplateIDs.Value[i] == segWidget.ID + formName)
+                                                if (segWidget != null && listRowDuplicateTemplateIDs.Value[i] == segWidget.ID + formName)
                                                 {
                                                     ApplyMatchedWidget(newClonedTemplate, widget);
                                                     newClonedTemplate.SetIsConversionRequired();
@@ -365,7 +365,7 @@ namespace Box2FlexConverter
 
         private void FindInClonedTemplates(WidgetData widget, CodeWidget segWidget)
         {
-            if (ClonedTemplates.Count > 0)
+            if (ClonedTemplates.Count > 0 && segWidget != null)
             {
                 var foundWidget = ClonedTemplates.Where(d => d.ID.Equals(widget.ID) && d.formID == segWidget.ID + formName && d.MatchedData == null).FirstOrDefault();
                 if (foundWidget != null)

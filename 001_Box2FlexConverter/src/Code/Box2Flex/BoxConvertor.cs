@@ -205,7 +205,7 @@ namespace Box2FlexConverter
                         if (codeFilePath.Contains("\\"))
                         {
                             string widgetFileName = codeFilePath.Substring(codeFilePath.LastIndexOf("\\") + 1);
-                            if (!widgetFileName.Equals(dataWidget.ID + ".js")) continue;
+                            if (!widgetFileName.ToLower().Equals(dataWidget.ID.ToLower() + ".js") && !widgetFileName.ToLower().Equals(dataWidget.ID.ToLower() + ".kl")) continue;
                         }
                         codeFile2RootMap.Add(codeFilePath, dataWidget);
                         isMatched = true;
@@ -1452,7 +1452,7 @@ namespace Box2FlexConverter
 
         private bool HasReferences(CodeWidget codeWidget)
         {
-            string pattern9 = "" + codeWidget.ID + "." + "[0-9a-zA-Z_]+";
+            string pattern9 = "" + codeWidget.ID + "\\." + "[0-9a-zA-Z_]+";
             System.Text.RegularExpressions.Regex r9 = new System.Text.RegularExpressions.Regex(pattern9, System.Text.RegularExpressions.RegexOptions.Multiline);
             //Optimzing this. Already we have read klfiles. Hence stotre them in memory and refer them instead of reading them again and again.
             if (AppSharedData.AllSnippetsInKlFiles.Count > 0)
