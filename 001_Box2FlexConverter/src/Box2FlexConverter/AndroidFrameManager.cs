@@ -45,7 +45,7 @@ namespace Box2FlexConverter
                 if (dataWidget.IsSegmentChild() && AppSettings.Settings.segUIAsAutoGrowSegUI)
                 {
                     var parent2 = parentJSWidget;
-                    while(!parent2.IsSegment)
+                    while(parent2 != null && !parent2.IsSegment)
                     {
                         var id = parent2.ID;
                         parent2 = parent2.Parent;
@@ -175,7 +175,7 @@ namespace Box2FlexConverter
                                         centerx = (100 * (leftNew + dataWidget.Width / (double)2)) / newParentWidget.Width;
                                         break;
                                     case XType.Right:
-                                        right = (100 * (leftNew + dataWidget.Width)) / newParentWidget.Width;
+                                        right = (100 * (newParentWidget.Width - leftNew - dataWidget.Width)) / newParentWidget.Width;
                                         break;
                                     case XType.Left:
                                     default:
@@ -188,7 +188,7 @@ namespace Box2FlexConverter
                                         centery = (100 * (topNew + dataWidget.Height / (double)2)) / newParentWidget.Height;
                                         break;
                                     case YType.Bottom:
-                                        bottom = (100 * (topNew + dataWidget.Height)) / newParentWidget.Height;
+                                        bottom = (100 * (newParentWidget.Height - topNew - dataWidget.Height)) / newParentWidget.Height;
                                         break;
                                     case YType.Top:
                                     default:
@@ -206,7 +206,7 @@ namespace Box2FlexConverter
                                             centerx = (100 * (dataWidget.Left + dataWidget.Width / (double)2)) / parent.MatchedData.Width;
                                             break;
                                         case XType.Right:
-                                            right = (100 * (dataWidget.Left + dataWidget.Width)) / parent.MatchedData.Width;
+                                            right = (100 * (parent.MatchedData.Width - dataWidget.Left - dataWidget.Width)) / parent.MatchedData.Width;
                                             break;
                                         case XType.Left:
                                         default:
@@ -219,7 +219,7 @@ namespace Box2FlexConverter
                                             centery = (100 * (dataWidget.Top + dataWidget.Height / (double)2)) / parent.MatchedData.Height;
                                             break;
                                         case YType.Bottom:
-                                            bottom = (100 * (dataWidget.Top + dataWidget.Height)) / parent.MatchedData.Height;
+                                            bottom = (100 * (parent.MatchedData.Height - dataWidget.Top - dataWidget.Height)) / parent.MatchedData.Height;
                                             break;
                                         case YType.Top:
                                         default:
@@ -322,7 +322,7 @@ namespace Box2FlexConverter
                                             codeWidget.ChangedProps.Add("Center X", DefaultUnit.DP);
                                         }
                                     }
-                                    else if (dataWidget.VaryingLefts.Count > 0)
+                                    else if (dataWidget.VaryingLefts.Count > 0 && parent.MatchedData != null)
                                     {
                                         if (!codeWidget.ChangedProps.ContainsKey("Center X"))
                                         {
@@ -332,7 +332,7 @@ namespace Box2FlexConverter
                                     }
                                     else
                                     {
-                                        if (parent.MatchedData.VaryingLefts.Count > 0)
+                                        if (parent.MatchedData != null && parent.MatchedData.VaryingLefts.Count > 0)
                                         {
                                             if (!codeWidget.ChangedProps.ContainsKey("Center X"))
                                             {
@@ -347,6 +347,8 @@ namespace Box2FlexConverter
                                     }
                                     break;
                                 case XType.Right:
+                                    if (parent.MatchedData == null)
+                                        break;
                                     if (isParentAutoGrow)
                                     {
                                         right = (AppSettings.Settings.referenceWidth * (parent.MatchedData.Width - dataWidget.Left - dataWidget.Width)) / ScreenWidth;
@@ -361,7 +363,7 @@ namespace Box2FlexConverter
                                         {
                                             codeWidget.ChangedProps.Add("Right", DefaultUnit.PERCENTAGE);
                                         }
-                                        right = (100 * (dataWidget.Left + dataWidget.Width)) / parent.MatchedData.Width;
+                                        right = (100 * (parent.MatchedData.Width - dataWidget.Left - dataWidget.Width)) / parent.MatchedData.Width;
                                     }
                                     else
                                     {
@@ -371,7 +373,7 @@ namespace Box2FlexConverter
                                             {
                                                 codeWidget.ChangedProps.Add("Right", DefaultUnit.PERCENTAGE);
                                             }
-                                            right = (100 * (dataWidget.Left + dataWidget.Width)) / parent.MatchedData.Width;
+                                            right = (100 * (parent.MatchedData.Width - dataWidget.Left - dataWidget.Width)) / parent.MatchedData.Width;
                                         }
                                         else
                                         {
@@ -399,7 +401,7 @@ namespace Box2FlexConverter
                                             codeWidget.ChangedProps.Add("Center Y", DefaultUnit.DP);
                                         }
                                     }
-                                    else if (dataWidget.VaryingHeights.Count > 0)
+                                    else if (dataWidget.VaryingHeights.Count > 0 && parent.MatchedData != null)
                                     {
                                         if (!codeWidget.ChangedProps.ContainsKey("Center Y"))
                                         {
@@ -409,7 +411,7 @@ namespace Box2FlexConverter
                                     }
                                     else
                                     {
-                                        if (parent.MatchedData.VaryingHeights.Count > 0)
+                                        if (parent.MatchedData != null && parent.MatchedData.VaryingHeights.Count > 0)
                                         {
                                             if (!codeWidget.ChangedProps.ContainsKey("Center Y"))
                                             {
@@ -424,6 +426,8 @@ namespace Box2FlexConverter
                                     }
                                     break;
                                 case YType.Bottom:
+                                    if (parent.MatchedData == null)
+                                        break;
                                     if (isParentAutoGrow)
                                     {
                                         bottom = (AppSettings.Settings.referenceHeight * (parent.MatchedData.Height - dataWidget.Top - dataWidget.Height)) / ScreenHeight;
@@ -438,7 +442,7 @@ namespace Box2FlexConverter
                                         {
                                             codeWidget.ChangedProps.Add("Bottom", DefaultUnit.PERCENTAGE);
                                         }
-                                        bottom = (100 * (dataWidget.Top + dataWidget.Height)) / parent.MatchedData.Height;
+                                        bottom = (100 * (parent.MatchedData.Height - dataWidget.Top - dataWidget.Height)) / parent.MatchedData.Height;
                                     }
                                     else
                                     {
@@ -448,7 +452,7 @@ namespace Box2FlexConverter
                                             {
                                                 codeWidget.ChangedProps.Add("Bottom", DefaultUnit.PERCENTAGE);
                                             }
-                                            bottom = (100 * (dataWidget.Top + dataWidget.Height)) / parent.MatchedData.Height;
+                                            bottom = (100 * (parent.MatchedData.Height - dataWidget.Top - dataWidget.Height)) / parent.MatchedData.Height;
                                         }
                                         else
                                         {
@@ -481,7 +485,7 @@ namespace Box2FlexConverter
                                     case XType.CenterX:
                                         var cx = (parent.MatchedData.Width - dataWidget.Width) / 2;
                                         cx = dataWidget.Left - cx;
-                                        centerx = 50 + cx;// here centerX will be in relative percent
+                                        centerx = 50 + (100 * cx) / parent.MatchedData.Width;// here centerX will be in relative percent
                                         if (centerx <= 0)
                                         {
                                             centerx = double.NaN;
@@ -518,7 +522,7 @@ namespace Box2FlexConverter
                                     case YType.CenterY:
                                         var cy = (parent.MatchedData.Height - dataWidget.Height) / 2;
                                         cy = dataWidget.Top - cy;
-                                        centery = 50 + cy;// here centerY will be in relative percent
+                                        centery = 50 + (100 * cy) / parent.MatchedData.Height;// here centerY will be in relative percent
                                         if (centery <= 0)
                                         {
                                             centery = double.NaN;
@@ -582,6 +586,8 @@ namespace Box2FlexConverter
                                 switch (orientX)
                                 {
                                     case XType.CenterX:
+                                        if (parent.MatchedData == null)
+                                            break;
                                         var cx = (parent.MatchedData.Width - dataWidget.Width) / 2;
                                         cx = dataWidget.Left - cx;
                                         centerx = ((parent.MatchedData.Width * 50) / 100) + cx; // here centerX will be in relative percent
@@ -598,6 +604,8 @@ namespace Box2FlexConverter
                                         }
                                         break;
                                     case XType.Right:
+                                        if (parent.MatchedData == null)
+                                            break;
                                         right = parent.MatchedData.Width - (dataWidget.Left + dataWidget.Width);
                                         if (!codeWidget.ChangedProps.ContainsKey("Right"))
                                         {
@@ -676,7 +684,7 @@ namespace Box2FlexConverter
                                                     break;
                                                 case XType.Right:
                                                     right = (AppSettings.Settings.referenceWidth * dataWidget.Margin.Right) / ScreenWidth;
-                                                    if (containerWidth > dataWidget.Margin.Left + dataWidget.Width)
+                                                    if (containerWidth > dataWidget.Margin.Right + dataWidget.Width)
                                                     {
                                                         left = (AppSettings.Settings.referenceWidth * (containerWidth - dataWidget.Margin.Right - dataWidget.Width)) / ScreenWidth;
                                                     }
@@ -709,6 +717,8 @@ namespace Box2FlexConverter
                                 switch (orientY)
                                 {
                                     case YType.CenterY:
+                                        if (parent.MatchedData == null)
+                                            break;
                                         var cy = (parent.MatchedData.Height - dataWidget.Height) / 2;
                                         cy = dataWidget.Top - cy;
                                         centery = ((parent.MatchedData.Height * 50) / 100) + cy; // here centerY will be in relative percent
@@ -725,6 +735,8 @@ namespace Box2FlexConverter
                                         }
                                         break;
                                     case YType.Bottom:
+                                        if (parent.MatchedData == null)
+                                            break;
                                         bottom = parent.MatchedData.Height - (dataWidget.Top + dataWidget.Height);
                                         if (!codeWidget.ChangedProps.ContainsKey("Bottom"))
                                         {

@@ -540,7 +540,7 @@ namespace Box2FlexConverter
             if (dataWidget.IsSegmentChild() && AppSettings.Settings.segUIAsAutoGrowSegUI)
             {
                 var tempParent = this.parentJSWidget;
-                while(!tempParent.IsSegment)
+                while(tempParent != null && !tempParent.IsSegment)
                 {
                     var tempId = tempParent.ID;
                     
@@ -660,7 +660,7 @@ namespace Box2FlexConverter
                                     centerx = 100 * (newParentLeft + (dataWidget.Width / 2)) / newParentWidget.Width;
                                     break;
                                 case XType.Right:
-                                    right = 100 * (newParentLeft + dataWidget.Width) / newParentWidget.Width;
+                                    right = 100 * (newParentWidget.Width - newParentLeft - dataWidget.Width) / newParentWidget.Width;
                                     break;
                                 case XType.Left:
                                 default:
@@ -673,7 +673,7 @@ namespace Box2FlexConverter
                                     centery = 100 * (newParentTop + (dataWidget.Height / 2)) / newParentWidget.Height;
                                     break;
                                 case YType.Bottom:
-                                    bottom = 100 * (newParentTop + dataWidget.Height) / newParentWidget.Height;
+                                    bottom = 100 * (newParentWidget.Height - newParentTop - dataWidget.Height) / newParentWidget.Height;
                                     break;
                                 case YType.Top:
                                 default:
@@ -691,7 +691,7 @@ namespace Box2FlexConverter
                                         centerx = 100 * (dataWidget.Left + (dataWidget.Width / 2)) / parentJSWidget.MatchedData.Width;
                                         break;
                                     case XType.Right:
-                                        right = 100 * (dataWidget.Left + dataWidget.Width) / parentJSWidget.MatchedData.Width;
+                                        right = 100 * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / parentJSWidget.MatchedData.Width;
                                         break;
                                     case XType.Left:
                                     default:
@@ -704,7 +704,7 @@ namespace Box2FlexConverter
                                         centery = 100 * (dataWidget.Top + (dataWidget.Height / 2)) / parentJSWidget.MatchedData.Height;
                                         break;
                                     case YType.Bottom:
-                                        bottom = 100 * (dataWidget.Top + dataWidget.Height) / parentJSWidget.MatchedData.Height;
+                                        bottom = 100 * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / parentJSWidget.MatchedData.Height;
                                         break;
                                     case YType.Top:
                                     default:
@@ -817,7 +817,7 @@ namespace Box2FlexConverter
                                 {
                                     centerx = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
                                 }
-                                else if (dataWidget.VaryingLefts.Count > 0)
+                                else if (dataWidget.VaryingLefts.Count > 0 && parentJSWidget != null && parentJSWidget.MatchedData != null)
                                 {
                                     if (!codeWidget.ChangedProps.ContainsKey("Center X"))
                                         codeWidget.ChangedProps.Add("Center X", DefaultUnit.PERCENTAGE);
@@ -826,7 +826,7 @@ namespace Box2FlexConverter
                                 }
                                 else
                                 {
-                                    if (parentJSWidget.MatchedData.VaryingLefts.Count > 0)
+                                    if (parentJSWidget != null && parentJSWidget.MatchedData != null && parentJSWidget.MatchedData.VaryingLefts.Count > 0)
                                     {
                                         if (!codeWidget.ChangedProps.ContainsKey("Center X"))
                                             codeWidget.ChangedProps.Add("Center X", DefaultUnit.PERCENTAGE);
@@ -838,6 +838,8 @@ namespace Box2FlexConverter
                                 }
                                 break;
                             case XType.Right:
+                                if (parentJSWidget == null || parentJSWidget.MatchedData == null)
+                                    break;
                                 if (isParentAutoGrow)
                                 {
                                     right = (double)AppSettings.Settings.referenceWidth * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / ScreenWidth;
@@ -847,7 +849,7 @@ namespace Box2FlexConverter
                                     if (!codeWidget.ChangedProps.ContainsKey("Right"))
                                         codeWidget.ChangedProps.Add("Right", DefaultUnit.PERCENTAGE);
 
-                                    right = 100 * (dataWidget.Left + dataWidget.Width) / parentJSWidget.MatchedData.Width;
+                                    right = 100 * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / parentJSWidget.MatchedData.Width;
                                 }
                                 else
                                 {
@@ -856,7 +858,7 @@ namespace Box2FlexConverter
                                         if (!codeWidget.ChangedProps.ContainsKey("Right"))
                                             codeWidget.ChangedProps.Add("Right", DefaultUnit.PERCENTAGE);
 
-                                        right = 100 * (dataWidget.Left + dataWidget.Width) / parentJSWidget.MatchedData.Width;
+                                        right = 100 * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / parentJSWidget.MatchedData.Width;
                                     }
                                     else
                                         right = (double)AppSettings.Settings.referenceWidth * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / ScreenWidth;
@@ -874,7 +876,7 @@ namespace Box2FlexConverter
                                 {
                                     centery = (double)AppSettings.Settings.referenceHeight * (dataWidget.Top + (dataWidget.Height / 2)) / ScreenHeight;
                                 }
-                                else if (dataWidget.VaryingHeights.Count > 0)
+                                else if (dataWidget.VaryingHeights.Count > 0 && parentJSWidget != null && parentJSWidget.MatchedData != null)
                                 {
                                     if (!codeWidget.ChangedProps.ContainsKey("Center Y"))
                                         codeWidget.ChangedProps.Add("Center Y", DefaultUnit.PERCENTAGE);
@@ -883,7 +885,7 @@ namespace Box2FlexConverter
                                 }
                                 else
                                 {
-                                    if (parentJSWidget.MatchedData.VaryingHeights.Count > 0)
+                                    if (parentJSWidget != null && parentJSWidget.MatchedData != null && parentJSWidget.MatchedData.VaryingHeights.Count > 0)
                                     {
                                         if (!codeWidget.ChangedProps.ContainsKey("Center Y"))
                                             codeWidget.ChangedProps.Add("Center Y", DefaultUnit.PERCENTAGE);
@@ -895,6 +897,8 @@ namespace Box2FlexConverter
                                 }
                                 break;
                             case YType.Bottom:
+                                if (parentJSWidget == null || parentJSWidget.MatchedData == null)
+                                    break;
                                 if (isParentAutoGrow)
                                 {
                                     bottom = (double)AppSettings.Settings.referenceHeight * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / ScreenHeight;
@@ -904,7 +908,7 @@ namespace Box2FlexConverter
                                     if (!codeWidget.ChangedProps.ContainsKey("Bottom"))
                                         codeWidget.ChangedProps.Add("Bottom", DefaultUnit.PERCENTAGE);
 
-                                    bottom = 100 * (dataWidget.Top + dataWidget.Height) / parentJSWidget.MatchedData.Height;
+                                    bottom = 100 * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / parentJSWidget.MatchedData.Height;
                                 }
                                 else
                                 {
@@ -913,7 +917,7 @@ namespace Box2FlexConverter
                                         if (!codeWidget.ChangedProps.ContainsKey("Bottom"))
                                             codeWidget.ChangedProps.Add("Bottom", DefaultUnit.PERCENTAGE);
 
-                                        bottom = 100 * (dataWidget.Top + dataWidget.Height) / parentJSWidget.MatchedData.Height;
+                                        bottom = 100 * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / parentJSWidget.MatchedData.Height;
                                     }
                                     else
                                         bottom = (double)AppSettings.Settings.referenceHeight * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / ScreenHeight;
@@ -941,7 +945,7 @@ namespace Box2FlexConverter
                                     centerx = 100 * (dataWidget.Left + (dataWidget.Width / 2)) / parentJSWidget.MatchedData.Width;
                                     break;
                                 case XType.Right:
-                                    right = 100 * (dataWidget.Left + dataWidget.Width) / parentJSWidget.MatchedData.Width;
+                                    right = 100 * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / parentJSWidget.MatchedData.Width;
                                     break;
                                 case XType.Left:
                                 default:
@@ -967,7 +971,7 @@ namespace Box2FlexConverter
                                     centery = 100 * (dataWidget.Top + (dataWidget.Height / 2)) / parentJSWidget.MatchedData.Height;
                                     break;
                                 case YType.Bottom:
-                                    bottom = 100 * (dataWidget.Top + dataWidget.Height) / parentJSWidget.MatchedData.Height;
+                                    bottom = 100 * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / parentJSWidget.MatchedData.Height;
                                     break;
                                 case YType.Top:
                                 default:
@@ -1077,7 +1081,7 @@ namespace Box2FlexConverter
                                                 break;
                                             case XType.Right:
                                                 right = (double)AppSettings.Settings.referenceWidth * (dataWidget.Margin.Right) / ScreenWidth;
-                                                if (calculatedWidth > dataWidget.Margin.Left + dataWidget.Width)
+                                                if (calculatedWidth > dataWidget.Margin.Right + dataWidget.Width)
                                                     left = (double)AppSettings.Settings.referenceWidth * (calculatedWidth - dataWidget.Margin.Right - dataWidget.Width) / ScreenWidth;
                                                 else
                                                     Logger.Log(MessageSourceType.Conversion, MessageType.Warning, "Unable to set left since allocated width is less than the widget width.");
