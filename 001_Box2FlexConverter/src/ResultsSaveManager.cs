@@ -189,7 +189,7 @@ namespace Box2FlexConverter
                         {
                             Prepare2Save(temp);
                         }
-                        catch (Exception) { }
+                        catch (Exception ex) { Logger.Log(MessageSourceType.Save, MessageType.Error, "Unable to prepare the template " + temp.ID + " for saving. " + ex.Message); }
                         SaveFile(newPath, temp, prevParent, TemplateKUID, temp.ID);
                     }
                 }
@@ -289,7 +289,7 @@ namespace Box2FlexConverter
             string TemplateKUID = "";
             string jsonFileContent = getJSFileContent(sourcePath);
             JObject allData = JObject.Parse(jsonFileContent);
-            string JSONOutput = "";
+            string JSONOutput = jsonFileContent;
             try
             {
                 JToken jparent = allData["id"];
@@ -305,7 +305,7 @@ namespace Box2FlexConverter
                 if (!string.IsNullOrEmpty(template.sectionTemplateKUID))
                 {
                     string expKUID = KUIDHelper.getOldKUID(template.sectionTemplateKUID);
-                    if (expKUID == jkuid.ToString())
+                    if (expKUID == (jkuid?.ToString() ?? ""))
                     {
                         TemplateKUID = template.sectionTemplateKUID;
                     }
@@ -313,7 +313,7 @@ namespace Box2FlexConverter
                 if (string.IsNullOrEmpty(TemplateKUID) && !string.IsNullOrEmpty(template.rowTemplateKUID))
                 {
                     string expKUID = KUIDHelper.getOldKUID(template.rowTemplateKUID);
-                    if (expKUID == jkuid.ToString())
+                    if (expKUID == (jkuid?.ToString() ?? ""))
                     {
                         TemplateKUID = template.rowTemplateKUID;
                     }
@@ -325,8 +325,10 @@ namespace Box2FlexConverter
                 JSONOutput = allData.ToString();
                 JSONOutput = JSONOutput.Replace(template.ID, getNewParent(template.ID, template.formID));
             }
-            catch
-            { }
+            catch (Exception e)
+            {
+                Logger.Log(MessageSourceType.Save, MessageType.Error, "Unable to update the template " + DestPath + " Error is " + e.Message);
+            }
             File.WriteAllText(DestPath, JSONOutput);
             return TemplateKUID;
         }
@@ -410,13 +412,13 @@ namespace Box2FlexConverter
                     JObject allData = JObject.Parse(jsonContent);
                     allData["pf"] = getNewParent(prevParent, item.formID);
                     JToken jparent = allData["parent"];
-                    if (jparent.ToString() == prevParent)
+                    if (jparent?.ToString() == prevParent)
                     {
                         allData["parent"] = getNewParent(prevParent, item.formID);
                         var id = allData["id"].ToString();
                         allData["id"] = getNewParent(id, item.formID);
                     }
-                    else if (jparent.ToString() == actualTemplateID)
+                    else if (jparent?.ToString() == actualTemplateID)
                     {
                         allData["parent"] = getNewParent(actualTemplateID, item.formID);
                     }
@@ -425,7 +427,7 @@ namespace Box2FlexConverter
                         allData["kuid"] = item.kuid;
                     else
                         allData["kuid"] = KUIDHelper.generateKUID();
-                    KUIDHelper.addKUIDToDictionary(jkuid.ToString(), allData["kuid"].ToString());
+                    KUIDHelper.addKUIDToDictionary(jkuid?.ToString(), allData["kuid"].ToString());
 
                     //getting studio action paths
                     string studioActionsFolderPath = AppSettings.Settings.sourceEclipseProjectPath + Path.DirectorySeparatorChar + "studioactions" + Path.DirectorySeparatorChar + AppSettings.Settings.ChannelType.ToString().ToLower();
@@ -470,13 +472,13 @@ namespace Box2FlexConverter
 
                     jsonContent = allData.ToString();
                 }
-                catch { }
+                catch (Exception e) { Logger.Log(MessageSourceType.Save, MessageType.Error, "Unable to convert " + fileName + " Error is " + e.Message); }
                 File.WriteAllText(Path.Combine(filePath, fileName), jsonContent);
                 Logger.Log(MessageSourceType.Save, MessageType.Information, "Form is successfully saved as " + filePath + ".");
                 result = true;
                 foreach (CodeWidget widget in item.Children)
                 {
-                    result = SaveFiles(filePath, widget, prevParent, TemplateKUID, actualTemplateID);
+                    result &= SaveFiles(filePath, widget, prevParent, TemplateKUID, actualTemplateID);
                 }
             }
             catch (Exception e)
@@ -572,7 +574,7 @@ namespace Box2FlexConverter
             string convertedFilesProjectPath = AppSettings.Settings.jsTargetFolder + Path.DirectorySeparatorChar + projectName;
             if (result)
             {
-                string currentProjectName = eclipsePath.Remove(0, eclipsePath.LastIndexOf('\\') + 1);
+                string currentProjectName = eclipsePath.Remove(0, eclipsePath.TrimEnd('\\').LastIndexOf('\\') + 1).TrimEnd('\\');
                 string generatedFolderPath = AppSettings.Settings.jsTargetFolder + Path.DirectorySeparatorChar + "ConvertedFiles";
                 if (result)
                 {
@@ -642,6 +644,7 @@ namespace Box2FlexConverter
             }
             catch (Exception)
             {
+                Logger.Log(MessageSourceType.Save, MessageType.Error, "Unable to copy " + file.FullName + " into the project");
             }
         }
 
@@ -747,7 +750,7 @@ namespace Box2FlexConverter
                 foreach (string newPath in Directory.GetFiles(widgetsInFile.fileFullPath, "*.*",
                     SearchOption.AllDirectories))
                 {
-                    string destPath = convertedFilesPath + newPath.Replace(AppSettings.Settings.sourceEclipseProjectPath, "");
+                    string destPath = newPath.Replace(widgetsInFile.fileFullPath, copiedFilePath);
                     File.Copy(newPath, destPath, true);
                 }
             }

@@ -90,8 +90,8 @@ namespace Box2FlexConverter
                                 string content = streamReader.ReadToEnd();
                                 if (content.Contains(actualProjName))
                                 {
-                                    Regex regex = new Regex(actualProjName);
-                                    newValue = regex.Replace(content, targetProjectName);
+                                    Regex regex = new Regex(Regex.Escape(actualProjName));
+                                    newValue = regex.Replace(content, targetProjectName.Replace("$", "$$"));
                                 }
                                 streamReader.Close();
                             }
