@@ -41,6 +41,26 @@ function frmHomeGlobals() {
     }, {}, {});
 };";
 
+        private const string MarginsJS = @"function addWidgetsfrmMargins() {
+    var lbl1 = new kony.ui.Label({
+        ""id"": ""lbl1""
+    }, {
+        ""margin"": [1, 2, 3, 4],
+        ""containerWeight"": 50
+    }, {});
+    var lbl2 = new kony.ui.Label({
+        ""id"": ""lbl2""
+    }, {
+        ""margin"": [5, 6, 7, 8], ""padding"": [0, 0, 0, 0]
+    }, {});
+    var btn1 = new kony.ui.Button({
+        ""id"": ""btn1"",
+        ""onClick"": AS_Button_onClick
+    }, {
+        ""containerWeight"": 50
+    }, {});
+};";
+
         private readonly string file = Path.Combine(Path.GetTempPath(), "frmHome" + Guid.NewGuid().ToString("N") + ".js");
 
         public void Dispose()
@@ -48,9 +68,9 @@ function frmHomeGlobals() {
             File.Delete(file);
         }
 
-        private JSFile Parse()
+        private JSFile Parse(string content = FormJS)
         {
-            File.WriteAllText(file, FormJS);
+            File.WriteAllText(file, content);
             JSFile jsFile = new JSFile(new FileInfo(file));
             jsFile.Parse();
             return jsFile;
@@ -111,6 +131,40 @@ function frmHomeGlobals() {
             Assert.True(form.IsConversionRequired);
             Assert.False(hbox.IsConversionRequired);
             Assert.False(jsFile.AllWidgetCtors.Find(x => x.ID == "lbl1").IsConversionRequired);
+        }
+
+        [Fact]
+        public void AConstructorWithASpaceBeforeItsParenthesisKeepsItsArguments()
+        {
+            JSFile jsFile = Parse(MarginsJS.Replace("kony.ui.Button(", "kony.ui.Button  ("));
+            JSWidget btn = (JSWidget)jsFile.AllWidgetCtors.Find(x => x.ID == "btn1");
+
+            Assert.NotNull(btn);
+            Assert.EndsWith("\"containerWeight\": 50\n    }, {});", btn.CtorDeclaration.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void MarginArraysAreReadAsLeftTopRightBottom()
+        {
+            JSFile jsFile = Parse(MarginsJS);
+            CodeWidget lbl1 = jsFile.AllWidgetCtors.Find(x => x.ID == "lbl1");
+            CodeWidget lbl2 = jsFile.AllWidgetCtors.Find(x => x.ID == "lbl2");
+
+            Assert.Equal(new[] { 1.0, 2, 3, 4 }, new[] { lbl1.Margin.Left, lbl1.Margin.Top, lbl1.Margin.Right, lbl1.Margin.Bottom });
+            Assert.Equal(new[] { 5.0, 6, 7, 8 }, new[] { lbl2.Margin.Left, lbl2.Margin.Top, lbl2.Margin.Right, lbl2.Margin.Bottom });
+        }
+
+        [Fact]
+        public void ClickMapsToTapInTheBasicConfig()
+        {
+            TestSettings.Initialize().mapBoxClick2FlexTap = true;
+            JSFile jsFile = Parse(MarginsJS);
+            CodeWidget btn = jsFile.AllWidgetCtors.Find(x => x.ID == "btn1");
+
+            btn.Prepare2Save();
+            Assert.Contains("\"onTouchEnd\": AS_Button_onClick", ((JSWidget)btn).NewCtorDeclaration);
+            Assert.DoesNotContain("\"onClick\"", ((JSWidget)btn).NewCtorDeclaration);
+            TestSettings.Initialize();
         }
     }
 }

@@ -74,7 +74,7 @@ namespace Box2FlexConverter
                 {
                     pCounter--;
                 }
-                if (pCounter == 0)
+                if (pCounter == 0 && fileContent[index] == ')')
                 {
                     break;
                 }

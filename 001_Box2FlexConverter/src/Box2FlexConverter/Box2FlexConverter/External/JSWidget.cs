@@ -175,7 +175,7 @@ namespace Box2FlexConverter
                         }
                     }
 
-                    string paddingInPattern = @"\""padding\""[ ]*:[ ]*\[.*\]";
+                    string paddingInPattern = @"\""padding\""[ ]*:[ ]*\[.*?\]";
                     Regex paddingInBoxPattern = new Regex(paddingInPattern, RegexOptions.Multiline | RegexOptions.IgnoreCase);
                     MatchCollection paddingInBoxMatchs = paddingInBoxPattern.Matches(ctorDeclaration);
                     if (paddingInBoxMatchs.Count == 1)
@@ -188,7 +188,7 @@ namespace Box2FlexConverter
                     }
                     #endregion
                     #region handleMargin
-                    String marginPattern = @"(\""margin\""[ ]*:[ ]*\[.*\])";
+                    String marginPattern = @"(\""margin\""[ ]*:[ ]*\[.*?\])";
                     Regex marginInBoxPattern = new Regex(marginPattern, RegexOptions.Multiline | RegexOptions.IgnoreCase);
                     MatchCollection marginInBoxMatchs = marginInBoxPattern.Matches(ctorDeclaration);
                     if (marginInBoxMatchs.Count == 1)
@@ -203,7 +203,7 @@ namespace Box2FlexConverter
                                 newS = newS.Remove(0, newS.IndexOf('[') + 1);
                                 if (newS.IndexOf(']') >= 0)
                                 {
-                                    newS = newS.Remove(margin.IndexOf(']'));
+                                    newS = newS.Remove(newS.IndexOf(']'));
                                 }
                                 string[] mm = newS.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                                 if (mm.Length == 4)
@@ -212,9 +212,9 @@ namespace Box2FlexConverter
                                     if (Double.TryParse(mm[0], out cc))
                                         this.Margin.Left = cc;
                                     if (Double.TryParse(mm[1], out cc))
-                                        this.Margin.Right = cc;
-                                    if (Double.TryParse(mm[2], out cc))
                                         this.Margin.Top = cc;
+                                    if (Double.TryParse(mm[2], out cc))
+                                        this.Margin.Right = cc;
                                     if (Double.TryParse(mm[3], out cc))
                                         this.Margin.Bottom = cc;
                                 }
@@ -429,7 +429,7 @@ namespace Box2FlexConverter
                     String idPattern = @"\""id\""[ ]*:[ ]*(\""[a-zA-Z0-9_]+\"")";
                     String NidPattern = "\"id\"[ ]*:[ ]*([a-zA-Z0-9_]+)";
                     Regex idrex = new Regex(idPattern, RegexOptions.Multiline | RegexOptions.IgnoreCase);
-                    MatchCollection idMatchs = idrex.Matches(ctorDeclaration);
+                    MatchCollection idMatchs = idrex.Matches(basicConfig);
                     if (idMatchs.Count == 1)
                     {
                         Match m = idMatchs[0];
@@ -444,7 +444,7 @@ namespace Box2FlexConverter
                     else
                     {
                         Regex Nidrex = new Regex(NidPattern, RegexOptions.Multiline | RegexOptions.IgnoreCase);
-                        MatchCollection NidMatchs = Nidrex.Matches(ctorDeclaration);
+                        MatchCollection NidMatchs = Nidrex.Matches(basicConfig);
                         if (NidMatchs.Count == 1)
                         {
                             Match m = NidMatchs[0];
@@ -1119,7 +1119,8 @@ namespace Box2FlexConverter
             {
                 if(!string.IsNullOrWhiteSpace(onClick))
                 {
-                    newLayoutConfig = newLayoutConfig.Replace("onClick", "onTouchEnd");
+                    newLayoutConfig = newLayoutConfig.Replace("\"onClick\"", "\"onTouchEnd\"");
+                    newBasicConfig = newBasicConfig.Replace("\"onClick\"", "\"onTouchEnd\"");
                 }
             }
             if (NewCtorDeclaration != null)
