@@ -404,8 +404,9 @@ namespace SMMerger
                             System.IO.File.WriteAllText(smSourceFolder + "//" + smSourceJsonList[index], originalFileContent);
                         }
                     }
-                    catch
+                    catch (Exception e)
                     {
+                        MessageBox.Show("SMMerger is failing to merge " + smJsonFile + " due to " + e.Message);
                     }
                 }
             }
@@ -463,7 +464,7 @@ namespace SMMerger
                 {
                     pCounter--;
                 }
-                if (pCounter == 0)
+                if (pCounter == 0 && fileContent[index] == ')')
                 {
                     break;
                 }

@@ -139,7 +139,7 @@ namespace SMMerger
 					string textPattern2 = @"\""id\""[ ]*:[ ]*([a-zA-Z0-9_]+)";
 
 					var myRegex = new Regex (textPattern, RegexOptions.IgnoreCase | RegexOptions.Multiline);
-					MatchCollection matches = myRegex.Matches (ctorDeclaration);
+					MatchCollection matches = myRegex.Matches (basicConfig);
 					if (matches.Count == 1)
 					{
 						Match m = matches [0];
@@ -154,7 +154,7 @@ namespace SMMerger
 					else
 					{
 						var myRegex2 = new Regex (textPattern2, RegexOptions.IgnoreCase | RegexOptions.Multiline);
-						MatchCollection matches2 = myRegex2.Matches (ctorDeclaration);
+						MatchCollection matches2 = myRegex2.Matches (basicConfig);
 						if (matches2.Count == 1)
 						{
 							Match m = matches2 [0];
