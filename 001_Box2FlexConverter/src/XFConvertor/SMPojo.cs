@@ -86,7 +86,7 @@ namespace Box2FlexConverter
                 if (!File.Exists(xmlNode) && AppSettings.CommandLineArgs == null)
                 {
                     MessageBox.Show("File doesn't exist. Please chose a valid Lordevel form file.");
-                    return result;
+                    return false;
                 }
                 byte[] buffer = File.ReadAllBytes(xmlNode);
                 XmlDictionaryReader reader = JsonReaderWriterFactory.CreateJsonReader(buffer, XmlDictionaryReaderQuotas.Max);

@@ -78,6 +78,8 @@ namespace Box2FlexConverter
                 string strMode = xnlAll[1].SelectSingleNode("mode").InnerText;
                 fileType = (KLFileType)int.Parse(strMode);
                 RootNode = GetNodeInfo(xnlAll[1].SelectSingleNode("children"));
+                if (RootNode == null)
+                    return status;
                 AllWidgetCtors.Add(RootNode);
                 InitializeRootNodes();
                 GetIsTemplateFile();
@@ -85,7 +87,7 @@ namespace Box2FlexConverter
                 LoadAllReferences();
                 status = true;                
             }
-            catch (XmlException)
+            catch (Exception)
             {
                 Logger.Log(MessageSourceType.KLorJSLoad, MessageType.Error, "The XML file is invalid " + fileFullPath);
                 status = false;

@@ -114,11 +114,11 @@ namespace Box2FlexConverter
                             allFiles.Remove(commonBaseFormFile);
                         }
 
-                        var supportedSMForms = allDirs.FindAll(x => x.Name.Contains(AppSettings.Settings.PlatformSettings.Name));
+                        var supportedSMForms = allDirs.FindAll(x => x.Parent.FullName.Contains(AppSettings.Settings.PlatformSettings.Name));
                         foreach (var smforkedForm in supportedSMForms)
                         {
-                            string commonFormDirName = smforkedForm.Name.Replace(Path.DirectorySeparatorChar + AppSettings.Settings.PlatformSettings.Name, "");
-                            var commonBaseFormFile = allDirs.Find(x => x.Name == commonFormDirName && x.Name == smforkedForm.Name);
+                            string commonFormDirName = smforkedForm.Parent.FullName.Replace(Path.DirectorySeparatorChar + AppSettings.Settings.PlatformSettings.Name, "");
+                            var commonBaseFormFile = allDirs.Find(x => x.Parent.FullName == commonFormDirName && x.Name == smforkedForm.Name);
                             allDirs.Remove(commonBaseFormFile);
                         }
 
@@ -200,7 +200,7 @@ namespace Box2FlexConverter
                 DirectoryInfo subdirInfo = new DirectoryInfo(dirName);
                 this.GetAllFolders(subdirInfo);
                 var plateFormTempDir = new DirectoryInfo(subdirInfo.FullName + Path.DirectorySeparatorChar + AppSettings.Settings.PlatformSettings.Name);
-                if (plateFormTempDir.Exists)
+                if (plateFormTempDir.Exists && !_isIncludeSubDirs)
                     this.GetAllFolders(plateFormTempDir);
             }
             else
@@ -208,7 +208,7 @@ namespace Box2FlexConverter
                 DirectoryInfo subdirInfo = new DirectoryInfo(dirName);
                 this.GetAllFiles(subdirInfo, searchPattern);
                 var plateFormTempDir = new DirectoryInfo(subdirInfo.FullName + Path.DirectorySeparatorChar + AppSettings.Settings.PlatformSettings.Name);
-                if (plateFormTempDir.Exists)
+                if (plateFormTempDir.Exists && !_isIncludeSubDirs)
                     this.GetAllFiles(plateFormTempDir, searchPattern);
             }
         }
