@@ -133,7 +133,7 @@ namespace Box2FlexConverter
                     //For Widget Height calculation based in previous widget
                     double previousChildHeight = getPreviouseChildHeight(parent, dataWidget);//Previsows form widgets height 
                     double previousChildWidth = getPreviouseChildWidth(parent, dataWidget);//Previous form widgets width
-                    if (previousChildHeight >= 0)
+                    if (dataWidget.Top - previousChildHeight >= 0)
                     {
                         if (dataWidget.Top != 0)
                         {
@@ -141,7 +141,7 @@ namespace Box2FlexConverter
                         }
                     }
                     else
-                        if (previousChildWidth >= 0)
+                        if (dataWidget.Left - previousChildWidth >= 0)
                         {
                             if (dataWidget.Left != 0)
                             {
@@ -171,7 +171,7 @@ namespace Box2FlexConverter
             var sb = new System.Text.StringBuilder();
             if (parent != null && parent.ID != dataWidget.ID)
             {
-                sb.Append("\\\\ parent id for widget - " + dataWidget.ID + " is  " + parent.ID);                
+                sb.Append("// parent id for widget - " + dataWidget.ID + " is  " + parent.ID);                
                 sb.AppendLine();
             }
 

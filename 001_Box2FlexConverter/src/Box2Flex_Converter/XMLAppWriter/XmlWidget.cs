@@ -621,7 +621,7 @@ namespace Box2FlexConverter
                         XmlNode onTouchEndBox = XmlNode.OwnerDocument.ReadNode(sreader);
                         for (int i = actions.Count - 1; i >= 0; i--)
                         {
-                            onTouchEndBox.AppendChild(actions[i]);
+                            onTouchEndBox.PrependChild(actions[i]);
                         }
 
                         //ADD ON TOUCH END NODE
@@ -717,14 +717,14 @@ namespace Box2FlexConverter
                     }
 
                     XmlNodeList children = XmlNode.SelectNodes("children");
-                    if (children != null && children.Count > 0)
+                    if (children != null)
                     {
                         if (toMoveWidget != null)
                         {
                             var parentXmlNode = (toMoveWidget as XmlWidget).XmlNode;
                             if (parentXmlNode != null)
                             {
-                                for (int i = children.Count - 1; i >= 0; i--)
+                                for (int i = 0; i < children.Count; i++)
                                 {
                                     XmlNode.RemoveChild(children[i]);
                                     parentXmlNode.AppendChild(children[i]); //MOVE CHILDREN

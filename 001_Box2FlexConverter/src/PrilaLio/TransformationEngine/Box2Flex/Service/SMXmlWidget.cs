@@ -1148,7 +1148,7 @@ namespace Box2FlexConverter
                         XmlNode event_onTouchEnd = XmlNode.OwnerDocument.ReadNode(xtr);
                         for (int i = onClickChildren.Count - 1; i >= 0; i--)
                         {
-                            event_onTouchEnd.AppendChild(onClickChildren[i]);
+                            event_onTouchEnd.PrependChild(onClickChildren[i]);
                         }
 
                         XmlNode.AppendChild(event_onTouchEnd);
@@ -1194,18 +1194,19 @@ namespace Box2FlexConverter
                         }
                     }
                     XmlNodeList childrenNodes = XmlNode.SelectNodes("children/*");
-                    if (childrenNodes != null && childrenNodes.Count > 0 && p != null)
+                    if (childrenNodes != null && p != null)
                     {
                         XmlNode parentNode = (p as XmlWidget).XmlNode;
                         if (parentNode != null)
                         {
-                            for (int i = childrenNodes.Count - 1; i >= 0; i--)
+                            XmlNode parentChildren = parentNode.SelectSingleNode("children");
+                            for (int i = 0; i < childrenNodes.Count; i++)
                             {
                                 XmlNode child = childrenNodes[i];
-                                XmlNode.RemoveChild(child);
-                                parentNode.AppendChild(child);
+                                child.ParentNode.RemoveChild(child);
+                                parentChildren.AppendChild(parentNode.OwnerDocument.ImportNode(child, true));
                             }
-                            parentNode.RemoveChild(XmlNode);
+                            parentChildren.RemoveChild(parentChildren.ChildNodes.Cast<XmlNode>().First(n => n.InnerText == ID));
                         }
                     }
                 }
