@@ -147,6 +147,8 @@ namespace XMLMerger
 			if (CommandLineArgs != null && CommandLineArgs.Count() >= 2)
 			{
 				//need to exit the app
+				if (!string.IsNullOrWhiteSpace(errorMsg))
+					MessageBox.Show("Error while processing the request, the reason behild the failure is " + errorMsg);
 				System.Windows.Application.Current.Shutdown();
 			}
 			else
@@ -258,8 +260,9 @@ namespace XMLMerger
 			foreach (var fileName in xmlFiles)
 			{
 				var xmlData = new AppData();
-				xmlData.Load(fileName);
-				listXMLData.Add(xmlData);
+				if (xmlData.Load(fileName))
+					listXMLData.Add(xmlData);
+				else MessageBox.Show("Unable to load the xml file " + fileName + ", it is left out of the merge.", "XML file not loaded", MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 			HideProgress();
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -21,8 +22,9 @@ namespace XMLMerger
                         return deserializedObj;
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    Debug.WriteLine("Unable to load " + fileName + " " + e.Message);
                 }
             }
             else if (fileName.ToLower().EndsWith("xml") || fileName.ToLower().EndsWith("kac"))
@@ -36,8 +38,9 @@ namespace XMLMerger
                         return formatter.Deserialize(xmlReader);
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    Debug.WriteLine("Unable to load " + fileName + " " + e.Message);
                 }
             }
             return null;

@@ -178,8 +178,13 @@ public partial class WidgetData
         foreach (var child in childrenWidgetData)
         {
             var childCopied = child.Clone();
+            childCopied.Parent = copied;
             copied.childrenWidgetData.Add(childCopied);
         }
+        foreach (var header in HeadersWidgetData)
+            copied.HeadersWidgetData.Add(header.Clone());
+        foreach (var footer in FootersWidgetData)
+            copied.FootersWidgetData.Add(footer.Clone());
         return copied;
     }
     [XmlIgnore, IgnoreDataMember]
