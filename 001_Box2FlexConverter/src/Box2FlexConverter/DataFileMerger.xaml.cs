@@ -74,7 +74,8 @@ namespace Box2FlexConverter
         private void LoadWidgetFileAsync()
         {
             List<Framework.AppData> widgetDataList = new List<Framework.AppData>();
-            foreach (var fileName in AllFiles)
+            bool saved = false;
+            foreach (var fileName in Dispatcher.Invoke(() => AllFiles.ToList()))
             {
                 Framework.AppData tempData = new Framework.AppData();
                 if(!tempData.Load(fileName) && !(tempData.AllWidgets.Count > 0))
@@ -101,11 +102,13 @@ namespace Box2FlexConverter
                     Logger.Log(MessageSourceType.Application, MessageType.Information, "Updated widgets added after merge :" + newWidgetData.updatedCount);
                     Logger.Log(MessageSourceType.Application, MessageType.Information, "Original widgets added after merge :" + newWidgetData.originalSourceCount);
                 }
-                newWidgetData.Save(targetFileName);
+                saved = newWidgetData.Save(targetFileName);
             }
             DelegateLauncher.RunAsyncOnUI(new Action(() =>
             {
-                MessageBox.Show("Widget Data File is loaded successfully.", "Widget Data File Load");
+                if (saved)
+                    MessageBox.Show("Widget Data File is loaded successfully.", "Widget Data File Load");
+                else MessageBox.Show("Widget data is not merged or saved to " + targetFileName, "Widget data load error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }));
         }
 

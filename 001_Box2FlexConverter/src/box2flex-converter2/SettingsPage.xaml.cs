@@ -172,6 +172,7 @@ namespace Box2FlexConverter
                 }
                 else
                 {
+                    dif = 4.0;
                     tbxDifferenceThreshold.Text = dif.ToString();
                 }
             }
@@ -188,6 +189,7 @@ namespace Box2FlexConverter
                 }
                 else
                 {
+                    width = 480.0;
                     tbxReferenceWidth.Text = width.ToString();
                 }
             }
@@ -204,6 +206,7 @@ namespace Box2FlexConverter
                 }
                 else
                 {
+                    height = 800.0;
                     tbxReferenceHeight.Text = height.ToString();
                 }
             }

@@ -202,6 +202,7 @@ namespace Framework
                         }
 
                     }
+                    data_save = true;
                 }
             }
             catch (Exception ex)
@@ -642,8 +643,14 @@ namespace Framework
             foreach (WidgetData wData in this.childrenWidgetData)
             {
                 WidgetData cloned = wData.Clone();    
+                cloned.Parent = widgetData;
                 widgetData.childrenWidgetData.Add(cloned);
             }
+
+            foreach (WidgetData header in this.HeadersWidgetData)
+                widgetData.HeadersWidgetData.Add(header.Clone());
+            foreach (WidgetData footer in this.FootersWidgetData)
+                widgetData.FootersWidgetData.Add(footer.Clone());
 
             return widgetData;
         }
