@@ -48,7 +48,7 @@ namespace SMMerger
         static string[] posAndDimesions = new string[] { "_height_", "_width_", "_top_", "_left_", "_right_", "_bottom_","centerx","centery"};
         private void StartMerger(string[] args)
         {
-            bool isExceptionThrown = true;
+            bool shouldClose = true;
 
             try
             {
@@ -105,12 +105,12 @@ namespace SMMerger
             }
             catch (Exception e)
             {
-                isExceptionThrown = false;
+                shouldClose = false;
                 MessageBox.Show("SMMerger is failing due to " + e.Message);
                 System.Diagnostics.Debug.WriteLine(" Exception == **********************" + e.Message);
             }
 
-            if (isExceptionThrown)
+            if (shouldClose)
             {
                 Application.Current.Shutdown();
             }
@@ -197,8 +197,8 @@ namespace SMMerger
         }
         public static string mergeJSONStrings (string jsonSourceFile, string jsonReferanceFile)
         {
-            JObject srcjsonObject = LoadXML(jsonSourceFile);
-            JObject dstjsonObject = LoadXML(jsonReferanceFile);
+            JObject srcjsonObject = LoadJson(jsonSourceFile);
+            JObject dstjsonObject = LoadJson(jsonReferanceFile);
 
             JToken iOldLayout = srcjsonObject["layouttype"];
             JToken iCurrentLayout = dstjsonObject["layouttype"];
@@ -257,10 +257,10 @@ namespace SMMerger
             JToken iOldPlatformType = srcjsonObject[platform];
             if (iOldPlatformType is JObject)
             {
-                var srcSpaConfigJsonObject = iOldPlatformType as JObject;
+                var srcPlatformJsonObject = iOldPlatformType as JObject;
                 JToken iNewPlatformType = dstjsonObject[platform];
                 if (iNewPlatformType  is JObject)
-                RemovePaddingAndMargin(srcSpaConfigJsonObject, iNewPlatformType as JObject);
+                RemovePaddingAndMargin(srcPlatformJsonObject, iNewPlatformType as JObject);
             }
         }
 
@@ -321,7 +321,7 @@ namespace SMMerger
             }
         }
 
-        private static JObject LoadXML(String path)
+        private static JObject LoadJson(String path)
         {
             return JObject.Parse(File.ReadAllText(path));
         }
@@ -366,12 +366,12 @@ namespace SMMerger
                 {
                     try
                     {
-                        string modifiedFileContent = getJSFileContent(smSourceFolder + "//" + smJsonFile);
+                        string sourceFileContent = getJSFileContent(smSourceFolder + "//" + smJsonFile);
                         string referenceFileContent = getJSFileContent(smReferenceFolder + "//" + smJsonFile);
 
-                        string originalFileContent = modifiedFileContent;
+                        string mergedFileContent = sourceFileContent;
 
-                        var kNewJSWidgetsList = GetAllFilteredAPIsList(modifiedFileContent);
+                        var kNewJSWidgetsList = GetAllFilteredAPIsList(sourceFileContent);
                         if (kNewJSWidgetsList.Count > 0)
                         {
                             var kOldJSWigetsList = GetAllFilteredAPIsList(referenceFileContent);
@@ -390,18 +390,18 @@ namespace SMMerger
                                         String newWidgetJSCode = getWidgetData(referenceFileContent, oldWidget);
                                         index = newWidgetIDs.IndexOf(currID);
                                         JSWidget newWidget = kNewJSWidgetsList[index];
-                                        String oldWidgetJSCode = getWidgetData(modifiedFileContent, newWidget); 
+                                        String oldWidgetJSCode = getWidgetData(sourceFileContent, newWidget); 
                                         if (oldWidgetJSCode != newWidgetJSCode)
-                                            originalFileContent = originalFileContent.Replace(oldWidgetJSCode, newWidgetJSCode);
+                                            mergedFileContent = mergedFileContent.Replace(oldWidgetJSCode, newWidgetJSCode);
                                       }
                                 }
                             }
                         }
 
-                        if (modifiedFileContent != originalFileContent)
+                        if (sourceFileContent != mergedFileContent)
                         {
                             int index = smSourceJsonList.IndexOf(smJsonFile);
-                            System.IO.File.WriteAllText(smSourceFolder + "//" + smSourceJsonList[index], originalFileContent);
+                            System.IO.File.WriteAllText(smSourceFolder + "//" + smSourceJsonList[index], mergedFileContent);
                         }
                     }
                     catch (Exception e)
@@ -412,9 +412,9 @@ namespace SMMerger
             }
         }
 
-        private static string getWidgetData(string fileContent, JSWidget referenceJsonData)
+        private static string getWidgetData(string fileContent, JSWidget widget)
         {
-            var dataString = fileContent.Substring(referenceJsonData.IndexInFile);
+            var dataString = fileContent.Substring(widget.IndexInFile);
             return dataString.Substring(0, dataString.IndexOf(";") + 1);
         }
 
