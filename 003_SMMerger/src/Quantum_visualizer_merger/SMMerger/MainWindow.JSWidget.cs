@@ -135,11 +135,11 @@ namespace SMMerger
 						return;
 
 					// double/single quotes
-					string textPattern = @"\""id\""[ ]*:[ ]*(""[a-zA-Z0-9_]+"")";
-					string textPattern2 = @"\""id\""[ ]*:[ ]*([a-zA-Z0-9_]+)";
+					string quotedIdPattern = @"\""id\""[ ]*:[ ]*(""[a-zA-Z0-9_]+"")";
+					string bareIdPattern = @"\""id\""[ ]*:[ ]*([a-zA-Z0-9_]+)";
 
-					var myRegex = new Regex (textPattern, RegexOptions.IgnoreCase | RegexOptions.Multiline);
-					MatchCollection matches = myRegex.Matches (basicConfig);
+					var quotedIdRegex = new Regex (quotedIdPattern, RegexOptions.IgnoreCase | RegexOptions.Multiline);
+					MatchCollection matches = quotedIdRegex.Matches (basicConfig);
 					if (matches.Count == 1)
 					{
 						Match m = matches [0];
@@ -153,8 +153,8 @@ namespace SMMerger
 					}
 					else
 					{
-						var myRegex2 = new Regex (textPattern2, RegexOptions.IgnoreCase | RegexOptions.Multiline);
-						MatchCollection matches2 = myRegex2.Matches (basicConfig);
+						var bareIdRegex = new Regex (bareIdPattern, RegexOptions.IgnoreCase | RegexOptions.Multiline);
+						MatchCollection matches2 = bareIdRegex.Matches (basicConfig);
 						if (matches2.Count == 1)
 						{
 							Match m = matches2 [0];

@@ -125,9 +125,9 @@ namespace SMMerger
                 files.AddRange(dirinfo.GetDirectories("*" + extension));
             }
 
-            foreach (DirectoryInfo filenameff in files)
+            foreach (DirectoryInfo smDirectory in files)
             {
-                filesList.Add(filenameff.Name);
+                filesList.Add(smDirectory.Name);
             }
 
             return files;
@@ -147,16 +147,16 @@ namespace SMMerger
 
         public static void readJSONFiles(string smSourceFolder, string smReferenceFolder)
         {
-            System.IO.DirectoryInfo d = new System.IO.DirectoryInfo(smSourceFolder);
-            System.IO.FileInfo[] Files = d.GetFiles("*.json", System.IO.SearchOption.AllDirectories);
+            System.IO.DirectoryInfo sourceDirectory = new System.IO.DirectoryInfo(smSourceFolder);
+            System.IO.FileInfo[] sourceFiles = sourceDirectory.GetFiles("*.json", System.IO.SearchOption.AllDirectories);
 
             System.IO.DirectoryInfo refDirectory = new System.IO.DirectoryInfo(smReferenceFolder);
             System.IO.FileInfo[] refFiles = refDirectory.GetFiles("*.json", System.IO.SearchOption.AllDirectories);
 
             List<string> smSourceJsonList = new List<string>();
-            foreach (System.IO.FileInfo file in Files)
+            foreach (System.IO.FileInfo file in sourceFiles)
             {
-                string path = file.FullName.Replace(d.FullName + "\\", "");
+                string path = file.FullName.Replace(sourceDirectory.FullName + "\\", "");
                 smSourceJsonList.Add(path);
             }
              
@@ -328,13 +328,13 @@ namespace SMMerger
 
         public static void readModuleFiles(string smSourceFolder, string smReferenceFolder)
         {
-            System.IO.DirectoryInfo d = new System.IO.DirectoryInfo(smSourceFolder);
-            if (!d.Exists)
+            System.IO.DirectoryInfo sourceDirectory = new System.IO.DirectoryInfo(smSourceFolder);
+            if (!sourceDirectory.Exists)
             {
                 return;
             }
 
-            System.IO.FileInfo[] Files = d.GetFiles();
+            System.IO.FileInfo[] sourceFiles = sourceDirectory.GetFiles();
 
             System.IO.DirectoryInfo refDirectory = new System.IO.DirectoryInfo(smReferenceFolder);
             if (!refDirectory.Exists)
@@ -344,7 +344,7 @@ namespace SMMerger
             System.IO.FileInfo[] refFiles = refDirectory.GetFiles();
 
             List<string> smSourceJsonList = new List<string>();
-            foreach (System.IO.FileInfo file in Files)
+            foreach (System.IO.FileInfo file in sourceFiles)
             {
                 smSourceJsonList.Add(file.Name);
             }
@@ -424,8 +424,8 @@ namespace SMMerger
             List<JSWidget> validJavascriptAPIs = new List<JSWidget>();
             string funcPattern = @"new[ ]+(kony.ui.[a-zA-Z0-9_]+)[ ]*\(";
             var funcRegex = new Regex(funcPattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            MatchCollection funcmMtch = funcRegex.Matches(fileContent);
-            foreach (Match m in funcmMtch)
+            MatchCollection funcMatches = funcRegex.Matches(fileContent);
+            foreach (Match m in funcMatches)
             {
                 if (m.Success)
                 {
