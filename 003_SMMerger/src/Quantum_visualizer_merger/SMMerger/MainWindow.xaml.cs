@@ -232,7 +232,7 @@ namespace SMMerger
             JToken tabpaneIdnew = dstjsonObject["tabpaneId"];
 
             if (tabpaneIdnew  is JValue && tabpaneId == null)
-                srcjsonObject["tabpaneId"] =  tabpaneIdnew as JValue;
+                srcjsonObject["tabpaneId"] =  tabpaneIdnew;
 
             foreach (String param in posAndDimesions)
                 ResetValues(srcjsonObject, dstjsonObject, param);
