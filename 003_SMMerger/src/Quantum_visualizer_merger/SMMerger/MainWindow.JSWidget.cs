@@ -125,8 +125,6 @@ namespace SMMerger
 						if (widgetMatch [0].Groups.Count == 4)
 						{
 							Group gr1 = widgetMatch [0].Groups [1];
-							Group gr2 = widgetMatch [0].Groups [2];
-							Group gr3 = widgetMatch [0].Groups [3];
 							basicConfig = gr1.Value;
 						}
 					}

@@ -200,7 +200,6 @@ namespace SMMerger
             JObject srcjsonObject = LoadJson(jsonSourceFile);
             JObject dstjsonObject = LoadJson(jsonReferanceFile);
 
-            JToken iOldLayout = srcjsonObject["layouttype"];
             JToken iCurrentLayout = dstjsonObject["layouttype"];
 
             JToken wType = srcjsonObject["wType"];
@@ -277,7 +276,6 @@ namespace SMMerger
         private static void ResetValues(JObject srcjsonObject, JObject dstjsonObject , String param)
         {
             Object paramValue = dstjsonObject[param];
-            JToken srcparam = srcjsonObject[param];
 
             if (paramValue is JObject)
             {
@@ -296,7 +294,6 @@ namespace SMMerger
         private static void ResetPadding(JObject srcjsonObject, JObject dstjsonObject, String param)
                {
             Object paramValue = dstjsonObject[param];
-            JToken srcparam = srcjsonObject[param];
 
             if (paramValue is JToken)
             {
@@ -431,8 +428,6 @@ namespace SMMerger
                 {
                     if (m.Groups.Count == 2)
                     {
-                        Capture capt = m.Groups[0].Captures[0];
-                        string funcName = m.Groups[1].Captures[0].Value;
                         JSWidget widgetObj = new JSWidget();
                         widgetObj.Type = m.Groups[1].Captures[0].Value;
                         widgetObj.IndexInFile = m.Groups[0].Captures[0].Index;
