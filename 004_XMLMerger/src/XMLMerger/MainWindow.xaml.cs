@@ -134,7 +134,7 @@ namespace XMLMerger
 			AppData finalXML = listXMLData[0];
 			for (int ctr = 1; ctr < listXMLData.Count(); ctr++)
 			{
-				comapareAndMerge(finalXML, listXMLData[ctr]);
+				CompareAndMerge(finalXML, listXMLData[ctr]);
 			}
 
 			string fileName;
@@ -174,7 +174,7 @@ namespace XMLMerger
 				progressGrid.Visibility = Visibility.Collapsed;
 			}));
 		}
-		void comapareAndMerge(AppData finalXML, AppData currentXML)
+		void CompareAndMerge(AppData finalXML, AppData currentXML)
 		{
 			foreach (var form in currentXML.AllWidgets)
 			{
