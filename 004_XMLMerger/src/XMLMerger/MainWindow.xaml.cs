@@ -64,7 +64,7 @@ namespace XMLMerger
 				}
 				if (xmlFiles != null && xmlFiles.Count() > 0)
 				{
-					DoLogic();
+					LoadXmlFiles();
 					btnSave_Click(this, null);
 				}
 			}
@@ -90,7 +90,7 @@ namespace XMLMerger
 		{
 			if (xmlFiles != null && xmlFiles.Count() > 0)
 			{
-				DoLogic();
+				LoadXmlFiles();
 				return;
 			}
 
@@ -253,7 +253,7 @@ namespace XMLMerger
 			}
 		}
 
-		void DoLogic()
+		void LoadXmlFiles()
 		{
 			ShowProgress();
 			listXMLData = new List<AppData>();
