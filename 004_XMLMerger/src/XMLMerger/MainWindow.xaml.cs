@@ -54,7 +54,7 @@ namespace XMLMerger
 
 				if (inDir.Exists && outDir.Exists)
 				{
-					tbxJSTargetFolderName.Text = outDir.FullName;
+					tbxTargetFolderName.Text = outDir.FullName;
 					var fls = inDir.GetFiles("*.xml");
 
 					if (fls != null && fls.Count() > 0)
@@ -101,14 +101,14 @@ namespace XMLMerger
 		{
 			System.Windows.Forms.FolderBrowserDialog folderDialog = new System.Windows.Forms.FolderBrowserDialog();
 			folderDialog.Description = "Select the folder name where final xml file to be stored";
-			if (!string.IsNullOrEmpty(tbxJSTargetFolderName.Text) && Directory.Exists(tbxJSTargetFolderName.Text))
+			if (!string.IsNullOrEmpty(tbxTargetFolderName.Text) && Directory.Exists(tbxTargetFolderName.Text))
 			{
-				folderDialog.SelectedPath = tbxJSTargetFolderName.Text;
+				folderDialog.SelectedPath = tbxTargetFolderName.Text;
 			}
 			folderDialog.ShowNewFolderButton = true;
 			if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
-				tbxJSTargetFolderName.Text = folderDialog.SelectedPath;
+				tbxTargetFolderName.Text = folderDialog.SelectedPath;
 				btnSave.IsHitTestVisible = true;
 				btnSave.IsEnabled = true;
 			}
@@ -116,7 +116,7 @@ namespace XMLMerger
 
 		private void btnSave_Click(object sender, System.Windows.RoutedEventArgs e)
 		{
-			if (!Directory.Exists(tbxJSTargetFolderName.Text))
+			if (!Directory.Exists(tbxTargetFolderName.Text))
 			{
 				MessageBox.Show("Location to copy generated xml file is not found. Please ensure the folder exists to continue.", "Target Folder doesn't exist", MessageBoxButton.OK, MessageBoxImage.Hand);
 				return;
@@ -139,7 +139,7 @@ namespace XMLMerger
 
 			string fileName;
 			string errorMsg;
-			fileName = tbxJSTargetFolderName.Text + Path.DirectorySeparatorChar + xmlfileName;
+			fileName = tbxTargetFolderName.Text + Path.DirectorySeparatorChar + xmlfileName;
 			errorMsg = Utils.SaveFinalXml(fileName, finalXML);
 
 
