@@ -19,8 +19,7 @@ namespace XMLMerger
 		}
 		public Property Clone()
 		{
-			Property copiedProp = new Property(Key, Value);
-			return copiedProp;
+			return new Property(Key, Value);
 		}
 	}
 }

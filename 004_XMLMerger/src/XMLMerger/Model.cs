@@ -159,8 +159,7 @@ public partial class WidgetData
         {
             foreach (var prop in properties)
             {
-                var copiedProp = prop.Clone();
-                copied.properties.Add(copiedProp);
+                copied.properties.Add(prop.Clone());
             }
         }
 
@@ -347,7 +346,6 @@ public partial class WidgetData
     public void AdjustVaryingData()
     {
         //sort the children
-        var sorted = Children;
         if (Children != null && Children.Count > 1)
         {
             var isHoriz = IsHorizantalContainer();

@@ -18,8 +18,7 @@ namespace XMLMerger
                     using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                     {
                         System.Runtime.Serialization.Json.DataContractJsonSerializer serializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(objType);
-                        var deserializedObj = serializer.ReadObject(fs);
-                        return deserializedObj;
+                        return serializer.ReadObject(fs);
                     }
                 }
                 catch (Exception e)
