@@ -53,13 +53,13 @@ namespace Box2FlexConverter
             }
         }
 
-        bool isPaddingInPercent = false;
+        bool isPaddingInPixel = false;
 
         /// <summary>
         /// Returns true if the 'paddingInPixel' property is set to true in the 
         /// old ctor configuration.
         /// </summary>
-        public bool IsPaddingInPercent { get { return isPaddingInPercent; } }
+        public bool IsPaddingInPixel { get { return isPaddingInPixel; } }
 
         string padding = null;
         string margin = null;
@@ -170,7 +170,7 @@ namespace Box2FlexConverter
                             if (m.Groups.Count == 2)
                             {
                                 string pValue = m.Groups[1].Value;
-                                isPaddingInPercent = (pValue == "true");
+                                isPaddingInPixel = (pValue == "true");
                             }
                         }
                     }
