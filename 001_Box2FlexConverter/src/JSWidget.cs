@@ -199,24 +199,24 @@ namespace Box2FlexConverter
                             margin = m.Value;
                             if (margin.IndexOf('[') >= 0 && margin.IndexOf(']') >= 0)
                             {
-                                string newS = margin.Trim("[,]".ToCharArray());
-                                newS = newS.Remove(0, newS.IndexOf('[') + 1);
-                                if (newS.IndexOf(']') >= 0)
+                                string marginList = margin.Trim("[,]".ToCharArray());
+                                marginList = marginList.Remove(0, marginList.IndexOf('[') + 1);
+                                if (marginList.IndexOf(']') >= 0)
                                 {
-                                    newS = newS.Remove(newS.IndexOf(']'));
+                                    marginList = marginList.Remove(marginList.IndexOf(']'));
                                 }
-                                string[] mm = newS.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                                if (mm.Length == 4)
+                                string[] marginValues = marginList.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                                if (marginValues.Length == 4)
                                 {
-                                    double cc = Double.NaN;
-                                    if (Double.TryParse(mm[0], out cc))
-                                        this.Margin.Left = cc;
-                                    if (Double.TryParse(mm[1], out cc))
-                                        this.Margin.Top = cc;
-                                    if (Double.TryParse(mm[2], out cc))
-                                        this.Margin.Right = cc;
-                                    if (Double.TryParse(mm[3], out cc))
-                                        this.Margin.Bottom = cc;
+                                    double marginValue = Double.NaN;
+                                    if (Double.TryParse(marginValues[0], out marginValue))
+                                        this.Margin.Left = marginValue;
+                                    if (Double.TryParse(marginValues[1], out marginValue))
+                                        this.Margin.Top = marginValue;
+                                    if (Double.TryParse(marginValues[2], out marginValue))
+                                        this.Margin.Right = marginValue;
+                                    if (Double.TryParse(marginValues[3], out marginValue))
+                                        this.Margin.Bottom = marginValue;
                                 }
                             }
                         }
@@ -245,12 +245,12 @@ namespace Box2FlexConverter
                     }
                     #endregion
                     #region handleLayoutType
-                    string laypauttypePattern = @"\""layoutType\""[ ]*:[ ]*constants\.[a-zA-Z0-9_]+[ ]*";
-                    Regex laypauttypeRex = new Regex(laypauttypePattern, RegexOptions.Multiline|RegexOptions.IgnoreCase);
-                    MatchCollection laypauttypemat = laypauttypeRex.Matches(ctorDeclaration);
-                    if (laypauttypemat.Count == 1)
+                    string layoutTypePattern = @"\""layoutType\""[ ]*:[ ]*constants\.[a-zA-Z0-9_]+[ ]*";
+                    Regex layoutTypeRex = new Regex(layoutTypePattern, RegexOptions.Multiline|RegexOptions.IgnoreCase);
+                    MatchCollection layoutTypeMatches = layoutTypeRex.Matches(ctorDeclaration);
+                    if (layoutTypeMatches.Count == 1)
                     {
-                        Match m = laypauttypemat[0];
+                        Match m = layoutTypeMatches[0];
                         if (m.Success)
                         {
                             if (m.Value != null && m.Value.Contains(":"))
@@ -273,12 +273,12 @@ namespace Box2FlexConverter
                     }
                     #endregion Scrolldirection
                     #region OnClick
-                    string ConClick = @"\""onClick\""";
-                    Regex onclick = new Regex(ConClick, RegexOptions.Multiline | RegexOptions.IgnoreCase);
-                    MatchCollection ConClickMatch =onclick.Matches(ctorDeclaration);
-                    if (ConClickMatch.Count == 1)
+                    string onClickPattern = @"\""onClick\""";
+                    Regex onClickRex = new Regex(onClickPattern, RegexOptions.Multiline | RegexOptions.IgnoreCase);
+                    MatchCollection onClickMatch =onClickRex.Matches(ctorDeclaration);
+                    if (onClickMatch.Count == 1)
                     {
-                        Match m = ConClickMatch[0];
+                        Match m = onClickMatch[0];
                         if (m.Success)
                         {
                             onClick = m.Value;
@@ -320,8 +320,8 @@ namespace Box2FlexConverter
                     #endregion
                     #region RowTemplate
                     String rowTemplatePattern = @"\""rowTemplate\""[ ]*:[ ]*([a-zA-Z0-9_]+)";
-                    Regex rowteplate = new Regex(rowTemplatePattern, RegexOptions.Multiline | RegexOptions.IgnoreCase);
-                    MatchCollection rowTemplateMatchs = rowteplate.Matches(ctorDeclaration);
+                    Regex rowTemplateRex = new Regex(rowTemplatePattern, RegexOptions.Multiline | RegexOptions.IgnoreCase);
+                    MatchCollection rowTemplateMatchs = rowTemplateRex.Matches(ctorDeclaration);
                     if (rowTemplateMatchs.Count == 1)
                     {
                         Match m = rowTemplateMatchs[0];
