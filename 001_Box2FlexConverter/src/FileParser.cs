@@ -43,11 +43,11 @@ namespace Box2FlexConverter
                 {
                     if (AppSettings.Settings.isInputEclipseProject)
                     {
-                        DirectoryInfo mdule_kl_dirInfo = new DirectoryInfo(dirInfo.FullName + System.IO.Path.DirectorySeparatorChar + "modules" + System.IO.Path.DirectorySeparatorChar + (AppSettings.Settings.ProjectType != ProjectType.Mobile ? "" : "js"));
+                        DirectoryInfo modulesDirInfo = new DirectoryInfo(dirInfo.FullName + System.IO.Path.DirectorySeparatorChar + "modules" + System.IO.Path.DirectorySeparatorChar + (AppSettings.Settings.ProjectType != ProjectType.Mobile ? "" : "js"));
 
                         //This is call to get the .js files in the eclipse projects
                         searchPattern = "*.js";
-                        GetAllFiles(mdule_kl_dirInfo, searchPattern);
+                        GetAllFiles(modulesDirInfo, searchPattern);
                     }
                     else
                     {
@@ -69,39 +69,39 @@ namespace Box2FlexConverter
                     if (AppSettings.Settings.isInputEclipseProject)
                     {
 
-                        string projectName = "mobile*";
+                        string channelDirPattern = "mobile*";
 
                         if (AppSettings.Settings.ChannelType == ChannelType.Mobile)
                         {
-                            projectName = "mobile*";
+                            channelDirPattern = "mobile*";
                         }
                         else if (AppSettings.Settings.ChannelType == ChannelType.Desktop)
                         {
-                            projectName = "desktop*";
+                            channelDirPattern = "desktop*";
                         }
                         else if (AppSettings.Settings.ChannelType == ChannelType.Tablet)
                         {
-                            projectName = "tablet*";
+                            channelDirPattern = "tablet*";
                         }
                         else { return false; }
 
-                        var mateintenanceDirectories = Directory.GetDirectories(dirInfo.FullName, projectName, SearchOption.AllDirectories);
-                        foreach (string mateintenanceDirectory in mateintenanceDirectories)
+                        var channelDirectories = Directory.GetDirectories(dirInfo.FullName, channelDirPattern, SearchOption.AllDirectories);
+                        foreach (string channelDirectory in channelDirectories)
                         {
 
-                            string mTempDirName = mateintenanceDirectory;
-                            if (mTempDirName.EndsWith("templates" + System.IO.Path.DirectorySeparatorChar + AppSettings.Settings.ChannelType.ToString().ToLower()))
+                            string channelDirName = channelDirectory;
+                            if (channelDirName.EndsWith("templates" + System.IO.Path.DirectorySeparatorChar + AppSettings.Settings.ChannelType.ToString().ToLower()))
                             {
-                                String[] mateintenanceDirectorySubType = { @"\segments", @"\headers", @"\footers", @"\gridcalendars" };
-                                foreach (String mSubTyeM in mateintenanceDirectorySubType)
+                                String[] templateSubFolders = { @"\segments", @"\headers", @"\footers", @"\gridcalendars" };
+                                foreach (String subFolder in templateSubFolders)
                                 {
-                                    mTempDirName = mateintenanceDirectory;
-                                    mTempDirName = mTempDirName + mSubTyeM;
-                                    findFilesorDirs(mTempDirName);
+                                    channelDirName = channelDirectory;
+                                    channelDirName = channelDirName + subFolder;
+                                    findFilesorDirs(channelDirName);
                                 }
                             }
                             else
-                                findFilesorDirs(mTempDirName);
+                                findFilesorDirs(channelDirName);
                         }
 
                         #region Remove Base Form files that neccessary not needed
@@ -171,10 +171,10 @@ namespace Box2FlexConverter
                             else
                             { }
                         }
-                        DirectoryInfo dInfoPlateformAppended = new DirectoryInfo(dInfo.FullName + System.IO.Path.DirectorySeparatorChar + AppSettings.Settings.PlatformSettings.Name);
-                        if (dInfoPlateformAppended.Exists)
+                        DirectoryInfo platformDirInfo = new DirectoryInfo(dInfo.FullName + System.IO.Path.DirectorySeparatorChar + AppSettings.Settings.PlatformSettings.Name);
+                        if (platformDirInfo.Exists)
                         {
-                            SMDirParser smDir = new SMDirParser(dInfoPlateformAppended, dInfo.Name.Replace(".sm", ".json"));
+                            SMDirParser smDir = new SMDirParser(platformDirInfo, dInfo.Name.Replace(".sm", ".json"));
                             if (!smDir.LoadSMDir())
                             {
                                 returnValue = false;
@@ -199,17 +199,17 @@ namespace Box2FlexConverter
                 System.Diagnostics.Debug.WriteLine(" ***********    " + dirName + "  ************  ");
                 DirectoryInfo subdirInfo = new DirectoryInfo(dirName);
                 this.GetAllFolders(subdirInfo);
-                var plateFormTempDir = new DirectoryInfo(subdirInfo.FullName + Path.DirectorySeparatorChar + AppSettings.Settings.PlatformSettings.Name);
-                if (plateFormTempDir.Exists && !_isIncludeSubDirs)
-                    this.GetAllFolders(plateFormTempDir);
+                var platformDir = new DirectoryInfo(subdirInfo.FullName + Path.DirectorySeparatorChar + AppSettings.Settings.PlatformSettings.Name);
+                if (platformDir.Exists && !_isIncludeSubDirs)
+                    this.GetAllFolders(platformDir);
             }
             else
             {
                 DirectoryInfo subdirInfo = new DirectoryInfo(dirName);
                 this.GetAllFiles(subdirInfo, searchPattern);
-                var plateFormTempDir = new DirectoryInfo(subdirInfo.FullName + Path.DirectorySeparatorChar + AppSettings.Settings.PlatformSettings.Name);
-                if (plateFormTempDir.Exists && !_isIncludeSubDirs)
-                    this.GetAllFiles(plateFormTempDir, searchPattern);
+                var platformDir = new DirectoryInfo(subdirInfo.FullName + Path.DirectorySeparatorChar + AppSettings.Settings.PlatformSettings.Name);
+                if (platformDir.Exists && !_isIncludeSubDirs)
+                    this.GetAllFiles(platformDir, searchPattern);
             }
         }
 
@@ -237,10 +237,10 @@ namespace Box2FlexConverter
                 {
                     foreach (WidgetsFile file in File2Widgets.Values)
                     {
-                        CodeWidget rWidget = new List<CodeWidget>(file.RootWidgetCtors.Values).Find(x => x.ID == risky.RootWidgetID);
+                        CodeWidget rootWidget = new List<CodeWidget>(file.RootWidgetCtors.Values).Find(x => x.ID == risky.RootWidgetID);
                         CodeWidget widget = file.AllWidgetCtors.Find(x => x.ID == risky.WidgetID);
 
-                        if (widget != null && rWidget != null)
+                        if (widget != null && rootWidget != null)
                         {
                             risky.widget = widget;
                             break;
