@@ -123,19 +123,19 @@ namespace Box2FlexConverter
         {
             try
             {               
-                XmlWidget stc = new XmlWidget(node);
-                stc.Initialize();
+                XmlWidget widget = new XmlWidget(node);
+                widget.Initialize();
                 XmlNodeList xnlAll = node.SelectNodes("children");
                 for (int i = 0; i < xnlAll.Count; i++)
                 {
-                    XmlNode n = xnlAll[i];                    
-                    XmlWidget child = GetNodeInfo(n);                   
+                    XmlNode childNode = xnlAll[i];                    
+                    XmlWidget child = GetNodeInfo(childNode);                   
                     child.OldIndex = i;
-                    stc.AddChild(child);
-                    child.SetParent(stc);
+                    widget.AddChild(child);
+                    child.SetParent(widget);
                     AllWidgetCtors.Add(child);
                 }
-                return stc;
+                return widget;
 
             }
             catch (Exception)
