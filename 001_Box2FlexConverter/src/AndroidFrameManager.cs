@@ -10,7 +10,7 @@ namespace Box2FlexConverter
 {
     public class AndroidFrameManager : FrameManager
     {
-        public CodeWidget previouseParnetJsWidget = null;
+        public CodeWidget previousParentJSWidget = null;
         public override void CalculateFrame()
         {
             if (newParentCodeWidget != null)
@@ -28,7 +28,7 @@ namespace Box2FlexConverter
                     if (parentJSWidget != null) {
                         if (!parentJSWidget.IsSegment && !parentJSWidget.IsTabPane)
                         {
-                            previouseParnetJsWidget = parentJSWidget;
+                            previousParentJSWidget = parentJSWidget;
                             parentJSWidget = null;
                         }
                     }
@@ -865,7 +865,7 @@ namespace Box2FlexConverter
                     var formWidget = AppSharedData.applicationWidgets.File2Widgets.Where(d => d.Key.Contains(formID)).FirstOrDefault();
                     if(formWidget.Value==null)
                     {
-                        parentJSWidget = previouseParnetJsWidget;
+                        parentJSWidget = previousParentJSWidget;
                     }
                     if(formWidget.Value!=null)
                         parentJSWidget = formWidget.Value.AllWidgetCtors.Where(d => d.ID == dataWidget.Parent.ID).FirstOrDefault();
