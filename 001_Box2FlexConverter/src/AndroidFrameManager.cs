@@ -635,20 +635,20 @@ namespace Box2FlexConverter
                             }
                             else if (parent.IsHorizontalContainer)
                             {
-                                var isVBox = false;
+                                var horizontalContainerBetweenMargins = false;
                                 if (parent.IsSegment || (parent.IsPercentBox.HasValue && parent.IsPercentBox.Value)) {
                                     if (codeWidget.hExpand.HasValue && codeWidget.hExpand.Value) {
-                                        isVBox = true;
+                                        horizontalContainerBetweenMargins = true;
                                     }
                                     else {
-                                        isVBox = false;
+                                        horizontalContainerBetweenMargins = false;
                                     }
                                 }
                                 else {
-                                    isVBox = true;
+                                    horizontalContainerBetweenMargins = true;
                                 }
 
-                                if (isVBox) { 
+                                if (horizontalContainerBetweenMargins) { 
                                     if (dataWidget.Margin.Left != 0) left = (AppSettings.Settings.referenceWidth * dataWidget.Margin.Left) / ScreenWidth;
                                     if (dataWidget.Margin.Right != 0) right = (AppSettings.Settings.referenceWidth * dataWidget.Margin.Right) / ScreenWidth;
                                     if (dataWidget.Left != 0)
@@ -844,16 +844,16 @@ namespace Box2FlexConverter
         void SetDimensionalProperties()
         {
             CodeWidget parent = null;
-            bool widthFillOrHugCss = false;
+            bool checkIsVerticalContainer = false;
             if (newParentCodeWidget != null)
             {
                 parent = newParentCodeWidget;
-                widthFillOrHugCss = false;
+                checkIsVerticalContainer = false;
             }
             else if (parentJSWidget != null)
             {
                 parent = parentJSWidget;
-                widthFillOrHugCss = (codeWidget.IsFlex && parent != null && !parent.IsFlex);
+                checkIsVerticalContainer = (codeWidget.IsFlex && parent != null && !parent.IsFlex);
             }
             else {
                 try
@@ -919,7 +919,7 @@ namespace Box2FlexConverter
                 {
                     if (parent != null && parent.MatchedData != null)
                     {
-                        if (widthFillOrHugCss)
+                        if (checkIsVerticalContainer)
                         {
                             height = (100 * dataWidget.Height) / parent.MatchedData.Width;
                         }
