@@ -1084,13 +1084,13 @@ namespace Box2FlexConverter
                 {
                     foreach (var child in dataWidget.Children)
                     {
-                        var setValue = true;
+                        var allowAutogrow = true;
                         if(codeWidget.ChangedProps.ContainsKey("Height"))
                         {
-                            DefaultUnit btype = codeWidget.ChangedProps["Height"];
-                            if(btype==DefaultUnit.PREFERRED)
+                            DefaultUnit unitType = codeWidget.ChangedProps["Height"];
+                            if(unitType==DefaultUnit.PREFERRED)
                             {
-                                setValue = false;
+                                allowAutogrow = false;
                             }
                         }
                         if (child.ID == codeWidget.ID + "box" || child.ID == codeWidget.RowTemplate)
@@ -1098,47 +1098,47 @@ namespace Box2FlexConverter
                             child.IsMatched = true;
                             var rowHeight = Double.NaN;
                             var rowWidth = Double.NaN;
-                            var height2 = child.Height;
-                            var width2 = child.Width;
+                            var calRowHeight = child.Height;
+                            var calRowWidth = child.Width;
                             if(child.VaryingHeights.Count>0)
                             {
-                                if (child.VaryingHeights[child.VaryingHeights.Count - 1] > height2)
+                                if (child.VaryingHeights[child.VaryingHeights.Count - 1] > calRowHeight)
                                 {
-                                    height2 = child.VaryingHeights[child.VaryingHeights.Count - 1];
+                                    calRowHeight = child.VaryingHeights[child.VaryingHeights.Count - 1];
                                 }
                             }
                             if (child.VaryingWidths.Count > 0)
                             {
-                                if (child.VaryingWidths[child.VaryingWidths.Count - 1] > width2)
+                                if (child.VaryingWidths[child.VaryingWidths.Count - 1] > calRowWidth)
                                 {
-                                    width2 = child.VaryingWidths[child.VaryingWidths.Count - 1];
+                                    calRowWidth = child.VaryingWidths[child.VaryingWidths.Count - 1];
                                 }
                             }
-                            if (AppSettings.Settings.convert2Percentages && setValue)
+                            if (AppSettings.Settings.convert2Percentages && allowAutogrow)
                             {
                                 if (dataWidget.VaryingHeights.Count <= 0)
                                 {
-                                    rowHeight = (100 * height2) / dataWidget.Height;
+                                    rowHeight = (100 * calRowHeight) / dataWidget.Height;
                                 }
                                 else
                                 {
                                     codeWidget.ChangedProps.Add("rowHeight", DefaultUnit.DP);
-                                    rowHeight = (AppSettings.Settings.referenceHeight * height2) / ScreenHeight;
+                                    rowHeight = (AppSettings.Settings.referenceHeight * calRowHeight) / ScreenHeight;
                                 }
                                 if (dataWidget.VaryingWidths.Count <= 0)
                                 {
-                                    rowWidth = (100 * width2) / dataWidget.Width;
+                                    rowWidth = (100 * calRowWidth) / dataWidget.Width;
                                 }
                                 else
                                 {
                                     codeWidget.ChangedProps.Add("rowWidth", DefaultUnit.DP);
-                                    rowWidth = (AppSettings.Settings.referenceWidth * width2) / ScreenWidth;
+                                    rowWidth = (AppSettings.Settings.referenceWidth * calRowWidth) / ScreenWidth;
                                 }
                             }
                             else
                             {
-                                rowHeight = (AppSettings.Settings.referenceHeight * height2) / ScreenHeight;
-                                rowWidth = (AppSettings.Settings.referenceWidth * width2) / ScreenWidth;
+                                rowHeight = (AppSettings.Settings.referenceHeight * calRowHeight) / ScreenHeight;
+                                rowWidth = (AppSettings.Settings.referenceWidth * calRowWidth) / ScreenWidth;
                             }
                             if (!Double.IsNaN(rowHeight))
                             {
