@@ -44,17 +44,17 @@ namespace Box2FlexConverter
                 /* Hack for header footer templates - end */
                 if (dataWidget.IsSegmentChild() && AppSettings.Settings.segUIAsAutoGrowSegUI)
                 {
-                    var parent2 = parentJSWidget;
-                    while(parent2 != null && !parent2.IsSegment)
+                    var segmentParent = parentJSWidget;
+                    while(segmentParent != null && !segmentParent.IsSegment)
                     {
-                        var id = parent2.ID;
-                        parent2 = parent2.Parent;
-                        if(parent2==null || parent2.ID == id)
+                        var id = segmentParent.ID;
+                        segmentParent = segmentParent.Parent;
+                        if(segmentParent==null || segmentParent.ID == id)
                         {
                             break;
                         }
                     }
-                    if (parent2!=null && parent2.IsSegment && (parent2.Height == "preferred" || (parent2.MatchedData!=null && parent2.MatchedData.VaryingHeights.Count>0)))
+                    if (segmentParent!=null && segmentParent.IsSegment && (segmentParent.Height == "preferred" || (segmentParent.MatchedData!=null && segmentParent.MatchedData.VaryingHeights.Count>0)))
                     {
                         codeWidget.ResetValues();
                         isParentAutoGrow = true;
@@ -884,17 +884,17 @@ namespace Box2FlexConverter
                         }
                         if (dataWidget.IsTemplate() && AppSettings.Settings.segUIAsAutoGrowSegUI)
                         {
-                            var parent2 = parentJSWidget;
-                            while(!parent2.IsSegment)
+                            var segmentParent = parentJSWidget;
+                            while(!segmentParent.IsSegment)
                             {
-                                var id = parent2.ID;
-                                parent2 = parent2.Parent;
-                                if(parent2==null || parent2.ID == id)
+                                var id = segmentParent.ID;
+                                segmentParent = segmentParent.Parent;
+                                if(segmentParent==null || segmentParent.ID == id)
                                 {
                                     break;
                                 }
                             }
-                            if (parent2!=null && parent2.IsSegment && (parent2.Height == "preferred" || (parent2.MatchedData!=null && parent2.MatchedData.VaryingHeights.Count>0)))
+                            if (segmentParent!=null && segmentParent.IsSegment && (segmentParent.Height == "preferred" || (segmentParent.MatchedData!=null && segmentParent.MatchedData.VaryingHeights.Count>0)))
                             {
                                 codeWidget.ResetValues();
                                 isParentAutoGrow = true;
