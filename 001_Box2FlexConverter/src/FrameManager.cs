@@ -141,7 +141,7 @@ namespace Box2FlexConverter
                                 if (!codeWidget.ChangedProps.ContainsKey("Height"))
                                     codeWidget.ChangedProps.Add("Height", DefaultUnit.DP);
 
-                                height = ((double)AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
+                                height = (AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
                             }
                         }
                         if (!codeWidget.ChangedProps.ContainsKey("Height"))
@@ -152,7 +152,7 @@ namespace Box2FlexConverter
                         if (!codeWidget.ChangedProps.ContainsKey("Height"))
                             codeWidget.ChangedProps.Add("Height", DefaultUnit.DP);
 
-                        height = ((double)AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
+                        height = (AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
                     }
                 }
                 else
@@ -165,7 +165,7 @@ namespace Box2FlexConverter
                     }
                     else
                     {
-                        height = ((double)AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
+                        height = (AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
                         if (!codeWidget.ChangedProps.ContainsKey("Height"))
                             codeWidget.ChangedProps.Add("Height", DefaultUnit.DP);
 
@@ -221,7 +221,7 @@ namespace Box2FlexConverter
                                 if (!codeWidget.ChangedProps.ContainsKey("Min Height"))
                                     codeWidget.ChangedProps.Add("Min Height", DefaultUnit.DP);
 
-                                minHeight = ((double)AppSettings.Settings.referenceHeight * minHeight / ScreenHeight);
+                                minHeight = (AppSettings.Settings.referenceHeight * minHeight / ScreenHeight);
                             }
                         }
                     }
@@ -230,12 +230,12 @@ namespace Box2FlexConverter
                         if (!codeWidget.ChangedProps.ContainsKey("Min Height"))
                             codeWidget.ChangedProps.Add("Min Height", DefaultUnit.DP);
 
-                        minHeight = ((double)AppSettings.Settings.referenceHeight * minHeight / ScreenHeight);
+                        minHeight = (AppSettings.Settings.referenceHeight * minHeight / ScreenHeight);
                     }
                 }
                 else
                 {
-                    minHeight = ((double)AppSettings.Settings.referenceHeight * minHeight / ScreenHeight);
+                    minHeight = (AppSettings.Settings.referenceHeight * minHeight / ScreenHeight);
                 }
 
                 codeWidget.MinHeight = minHeight.ToString();
@@ -261,7 +261,7 @@ namespace Box2FlexConverter
                                     if (!codeWidget.ChangedProps.ContainsKey("Max Height"))
                                         codeWidget.ChangedProps.Add("Max Height", DefaultUnit.DP);
 
-                                    maxHeight = ((double)AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
+                                    maxHeight = (AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
                                 }
                             }
                         }
@@ -270,12 +270,12 @@ namespace Box2FlexConverter
                             if (!codeWidget.ChangedProps.ContainsKey("Max Height"))
                                 codeWidget.ChangedProps.Add("Max Height", DefaultUnit.DP);
 
-                            maxHeight = ((double)AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
+                            maxHeight = (AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
                         }
                     }
                     else
                     {
-                        maxHeight = ((double)AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
+                        maxHeight = (AppSettings.Settings.referenceHeight * maxHeight / ScreenHeight);
                     }
                 }
                 codeWidget.MaxHeight = maxHeight.ToString(); ;
@@ -299,7 +299,7 @@ namespace Box2FlexConverter
                             if (!codeWidget.ChangedProps.ContainsKey("Width"))
                                 codeWidget.ChangedProps.Add("Width", DefaultUnit.DP);
 
-                            width = ((double)AppSettings.Settings.referenceWidth * dataWidget.Width / ScreenWidth);
+                            width = (AppSettings.Settings.referenceWidth * dataWidget.Width / ScreenWidth);
                         }
                     }
                     else
@@ -307,12 +307,12 @@ namespace Box2FlexConverter
                         if (!codeWidget.ChangedProps.ContainsKey("Width"))
                             codeWidget.ChangedProps.Add("Width", DefaultUnit.DP);
 
-                        width = ((double)AppSettings.Settings.referenceWidth * dataWidget.Width / ScreenWidth);
+                        width = (AppSettings.Settings.referenceWidth * dataWidget.Width / ScreenWidth);
                     }
                 }
                 else
                 {
-                    width = ((double)AppSettings.Settings.referenceWidth * dataWidget.Width / ScreenWidth);
+                    width = (AppSettings.Settings.referenceWidth * dataWidget.Width / ScreenWidth);
                     if (!codeWidget.ChangedProps.ContainsKey("Width"))
                         codeWidget.ChangedProps.Add("Width", DefaultUnit.DP);
                 }
@@ -350,7 +350,7 @@ namespace Box2FlexConverter
                             if (!codeWidget.ChangedProps.ContainsKey("Min Width"))
                                 codeWidget.ChangedProps.Add("Min Width", DefaultUnit.DP);
 
-                            minWidth = ((double)AppSettings.Settings.referenceWidth * minWidth / ScreenWidth);
+                            minWidth = (AppSettings.Settings.referenceWidth * minWidth / ScreenWidth);
                         }
                     }
                     else
@@ -358,12 +358,12 @@ namespace Box2FlexConverter
                         if (!codeWidget.ChangedProps.ContainsKey("Min Width"))
                             codeWidget.ChangedProps.Add("Min Width", DefaultUnit.DP);
 
-                        minWidth = ((double)AppSettings.Settings.referenceWidth * minWidth / ScreenWidth);
+                        minWidth = (AppSettings.Settings.referenceWidth * minWidth / ScreenWidth);
                     }
                 }
                 else
                 {
-                    minWidth = ((double)AppSettings.Settings.referenceWidth * minWidth / ScreenWidth);
+                    minWidth = (AppSettings.Settings.referenceWidth * minWidth / ScreenWidth);
                 }
 
                 codeWidget.MinWidth = minWidth.ToString();
@@ -383,7 +383,7 @@ namespace Box2FlexConverter
                                 if (!codeWidget.ChangedProps.ContainsKey("Max Width"))
                                     codeWidget.ChangedProps.Add("Max Width", DefaultUnit.DP);
 
-                                maxWidth = ((double)AppSettings.Settings.referenceWidth * maxWidth / ScreenWidth);
+                                maxWidth = (AppSettings.Settings.referenceWidth * maxWidth / ScreenWidth);
                             }
                         }
                         else
@@ -391,12 +391,12 @@ namespace Box2FlexConverter
                             if (!codeWidget.ChangedProps.ContainsKey("Max Width"))
                                 codeWidget.ChangedProps.Add("Max Width", DefaultUnit.DP);
 
-                            maxWidth = ((double)AppSettings.Settings.referenceWidth * maxWidth / ScreenWidth);
+                            maxWidth = (AppSettings.Settings.referenceWidth * maxWidth / ScreenWidth);
                         }
                     }
                     else
                     {
-                        maxWidth = ((double)AppSettings.Settings.referenceWidth * maxWidth / ScreenWidth);
+                        maxWidth = (AppSettings.Settings.referenceWidth * maxWidth / ScreenWidth);
                     }
                 }
 
@@ -457,7 +457,7 @@ namespace Box2FlexConverter
                                 else
                                 {
                                     codeWidget.ChangedProps.Add("rowHeight", DefaultUnit.DP);
-                                    rowHeight = ((double)AppSettings.Settings.referenceHeight * calRowHeight / ScreenHeight);
+                                    rowHeight = (AppSettings.Settings.referenceHeight * calRowHeight / ScreenHeight);
 
                                 }
                                 if (!(dataWidget.VaryingWidths.Count > 0))
@@ -468,14 +468,14 @@ namespace Box2FlexConverter
                                 else
                                 {
                                     codeWidget.ChangedProps.Add("rowWidth", DefaultUnit.DP);
-                                    rowWidth = ((double)AppSettings.Settings.referenceWidth * calRowWidth / ScreenWidth);
+                                    rowWidth = (AppSettings.Settings.referenceWidth * calRowWidth / ScreenWidth);
 
                                 }
                             }
                             else
                             {
-                                rowHeight = ((double)AppSettings.Settings.referenceHeight * calRowHeight / ScreenHeight);
-                                rowWidth = ((double)AppSettings.Settings.referenceWidth * calRowWidth / ScreenWidth);
+                                rowHeight = (AppSettings.Settings.referenceHeight * calRowHeight / ScreenHeight);
+                                rowWidth = (AppSettings.Settings.referenceWidth * calRowWidth / ScreenWidth);
                             }
 
                             if (!double.IsNaN(rowHeight))
@@ -784,27 +784,27 @@ namespace Box2FlexConverter
                         switch (xType)
                         {
                             case XType.CenterX:
-                                centerx = (double)AppSettings.Settings.referenceWidth * (newParentLeft + (dataWidget.Width / 2)) / ScreenWidth;
+                                centerx = AppSettings.Settings.referenceWidth * (newParentLeft + (dataWidget.Width / 2)) / ScreenWidth;
                                 break;
                             case XType.Right:
-                                right = (double)AppSettings.Settings.referenceWidth * (newParentWidget.Width - newParentLeft - dataWidget.Width) / ScreenWidth;
+                                right = AppSettings.Settings.referenceWidth * (newParentWidget.Width - newParentLeft - dataWidget.Width) / ScreenWidth;
                                 break;
                             case XType.Left:
                             default:
-                                left = (double)AppSettings.Settings.referenceWidth * (newParentLeft) / ScreenWidth;
+                                left = AppSettings.Settings.referenceWidth * (newParentLeft) / ScreenWidth;
                                 break;
                         }
                         switch (yType)
                         {
                             case YType.CenterY:
-                                centery = (double)AppSettings.Settings.referenceHeight * (newParentTop + (dataWidget.Height / 2)) / ScreenHeight;
+                                centery = AppSettings.Settings.referenceHeight * (newParentTop + (dataWidget.Height / 2)) / ScreenHeight;
                                 break;
                             case YType.Bottom:
-                                bottom = (double)AppSettings.Settings.referenceHeight * (newParentWidget.Height - newParentTop - dataWidget.Height) / ScreenHeight;
+                                bottom = AppSettings.Settings.referenceHeight * (newParentWidget.Height - newParentTop - dataWidget.Height) / ScreenHeight;
                                 break;
                             case YType.Top:
                             default:
-                                top = (double)AppSettings.Settings.referenceHeight * (newParentTop) / ScreenHeight;
+                                top = AppSettings.Settings.referenceHeight * (newParentTop) / ScreenHeight;
                                 break;
                         }
                     }
@@ -815,7 +815,7 @@ namespace Box2FlexConverter
                             case XType.CenterX:
                                 if (isParentAutoGrow)
                                 {
-                                    centerx = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
+                                    centerx = AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
                                 }
                                 else if (dataWidget.VaryingLefts.Count > 0 && parentJSWidget != null && parentJSWidget.MatchedData != null)
                                 {
@@ -834,7 +834,7 @@ namespace Box2FlexConverter
                                         centerx = 100 * (dataWidget.Left + (dataWidget.Width / 2)) / parentJSWidget.MatchedData.Width;
                                     }
                                     else
-                                        centerx = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
+                                        centerx = AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
                                 }
                                 break;
                             case XType.Right:
@@ -842,7 +842,7 @@ namespace Box2FlexConverter
                                     break;
                                 if (isParentAutoGrow)
                                 {
-                                    right = (double)AppSettings.Settings.referenceWidth * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / ScreenWidth;
+                                    right = AppSettings.Settings.referenceWidth * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / ScreenWidth;
                                 }
                                 else if (dataWidget.VaryingLefts.Count > 0)
                                 {
@@ -861,12 +861,12 @@ namespace Box2FlexConverter
                                         right = 100 * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / parentJSWidget.MatchedData.Width;
                                     }
                                     else
-                                        right = (double)AppSettings.Settings.referenceWidth * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / ScreenWidth;
+                                        right = AppSettings.Settings.referenceWidth * (parentJSWidget.MatchedData.Width - dataWidget.Left - dataWidget.Width) / ScreenWidth;
                                 }
                                 break;
                             case XType.Left:
                             default:
-                                left = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left) / ScreenWidth;
+                                left = AppSettings.Settings.referenceWidth * (dataWidget.Left) / ScreenWidth;
                                 break;
                         }
                         switch (yType)
@@ -874,7 +874,7 @@ namespace Box2FlexConverter
                             case YType.CenterY:
                                 if (isParentAutoGrow)
                                 {
-                                    centery = (double)AppSettings.Settings.referenceHeight * (dataWidget.Top + (dataWidget.Height / 2)) / ScreenHeight;
+                                    centery = AppSettings.Settings.referenceHeight * (dataWidget.Top + (dataWidget.Height / 2)) / ScreenHeight;
                                 }
                                 else if (dataWidget.VaryingHeights.Count > 0 && parentJSWidget != null && parentJSWidget.MatchedData != null)
                                 {
@@ -893,7 +893,7 @@ namespace Box2FlexConverter
                                         centery = 100 * (dataWidget.Top + (dataWidget.Height / 2)) / parentJSWidget.MatchedData.Height;
                                     }
                                     else
-                                        centery = (double)AppSettings.Settings.referenceHeight * (dataWidget.Top + (dataWidget.Height / 2)) / ScreenHeight;
+                                        centery = AppSettings.Settings.referenceHeight * (dataWidget.Top + (dataWidget.Height / 2)) / ScreenHeight;
                                 }
                                 break;
                             case YType.Bottom:
@@ -901,7 +901,7 @@ namespace Box2FlexConverter
                                     break;
                                 if (isParentAutoGrow)
                                 {
-                                    bottom = (double)AppSettings.Settings.referenceHeight * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / ScreenHeight;
+                                    bottom = AppSettings.Settings.referenceHeight * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / ScreenHeight;
                                 }
                                 else if (dataWidget.VaryingHeights.Count > 0)
                                 {
@@ -920,12 +920,12 @@ namespace Box2FlexConverter
                                         bottom = 100 * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / parentJSWidget.MatchedData.Height;
                                     }
                                     else
-                                        bottom = (double)AppSettings.Settings.referenceHeight * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / ScreenHeight;
+                                        bottom = AppSettings.Settings.referenceHeight * (parentJSWidget.MatchedData.Height - dataWidget.Top - dataWidget.Height) / ScreenHeight;
                                 }
                                 break;
                             case YType.Top:
                             default:
-                                top = (double)AppSettings.Settings.referenceHeight * (dataWidget.Top) / ScreenHeight;
+                                top = AppSettings.Settings.referenceHeight * (dataWidget.Top) / ScreenHeight;
                                 break;
                         }
                     }
@@ -1021,21 +1021,21 @@ namespace Box2FlexConverter
                             switch (xType)
                             {
                                 case XType.CenterX:
-                                    centerx = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
+                                    centerx = AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
                                     break;
                                 case XType.Right:
-                                    right = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width) / ScreenWidth;
+                                    right = AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width) / ScreenWidth;
                                     break;
                                 case XType.Left:
                                 default:
-                                    left = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left - 0) / ScreenWidth;
+                                    left = AppSettings.Settings.referenceWidth * (dataWidget.Left - 0) / ScreenWidth;
                                     break;
                             }
 
                             if (dataWidget.Margin.Top != 0)
-                                top = (double)AppSettings.Settings.referenceHeight * (dataWidget.Margin.Top) / ScreenHeight;
+                                top = AppSettings.Settings.referenceHeight * (dataWidget.Margin.Top) / ScreenHeight;
                             if (dataWidget.Margin.Bottom != 0)
-                                bottom = (double)AppSettings.Settings.referenceHeight * (dataWidget.Margin.Bottom) / ScreenHeight;
+                                bottom = AppSettings.Settings.referenceHeight * (dataWidget.Margin.Bottom) / ScreenHeight;
                         }
                         else if (parentJSWidget.IsHorizontalContainer)
                         {
@@ -1059,9 +1059,9 @@ namespace Box2FlexConverter
                             if (horizontalContainerBetweenMargins)
                             {
                                 if (dataWidget.Margin.Left != 0)
-                                    left =  (double)AppSettings.Settings.referenceWidth * (dataWidget.Margin.Left) / ScreenWidth;
+                                    left =  AppSettings.Settings.referenceWidth * (dataWidget.Margin.Left) / ScreenWidth;
                                 if (dataWidget.Margin.Right != 0)
-                                    right = (double)AppSettings.Settings.referenceWidth * (dataWidget.Margin.Right) / ScreenWidth;
+                                    right = AppSettings.Settings.referenceWidth * (dataWidget.Margin.Right) / ScreenWidth;
                             }
                             else
                             {
@@ -1069,28 +1069,28 @@ namespace Box2FlexConverter
                                 {
                                     if (parentJSWidget.MatchedData != null)
                                     {
-                                        double calculatedWidth = (double)codeWidget.containerWeight.Value * (double)parentJSWidget.MatchedData.Width / 100;
+                                        double calculatedWidth = codeWidget.containerWeight.Value * parentJSWidget.MatchedData.Width / 100;
                                         switch (xType)
                                         {
                                             case XType.CenterX:
-                                                centerx = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
+                                                centerx = AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
                                                 if (calculatedWidth > dataWidget.Margin.Left + dataWidget.Width)
-                                                    right = (double)AppSettings.Settings.referenceWidth * (calculatedWidth - dataWidget.Margin.Left - dataWidget.Width) / ScreenWidth;
+                                                    right = AppSettings.Settings.referenceWidth * (calculatedWidth - dataWidget.Margin.Left - dataWidget.Width) / ScreenWidth;
                                                 else
                                                     Logger.Log(MessageSourceType.Conversion, MessageType.Warning, "Unable to set right since allocated width is less than the widget width.");
                                                 break;
                                             case XType.Right:
-                                                right = (double)AppSettings.Settings.referenceWidth * (dataWidget.Margin.Right) / ScreenWidth;
+                                                right = AppSettings.Settings.referenceWidth * (dataWidget.Margin.Right) / ScreenWidth;
                                                 if (calculatedWidth > dataWidget.Margin.Right + dataWidget.Width)
-                                                    left = (double)AppSettings.Settings.referenceWidth * (calculatedWidth - dataWidget.Margin.Right - dataWidget.Width) / ScreenWidth;
+                                                    left = AppSettings.Settings.referenceWidth * (calculatedWidth - dataWidget.Margin.Right - dataWidget.Width) / ScreenWidth;
                                                 else
                                                     Logger.Log(MessageSourceType.Conversion, MessageType.Warning, "Unable to set left since allocated width is less than the widget width.");
                                                 break;
                                             case XType.Left:
                                             default:
-                                                left = (double)AppSettings.Settings.referenceWidth * (dataWidget.Margin.Left - 0) / ScreenWidth;
+                                                left = AppSettings.Settings.referenceWidth * (dataWidget.Margin.Left - 0) / ScreenWidth;
                                                 if (calculatedWidth > dataWidget.Margin.Left + dataWidget.Width)
-                                                    right = (double)AppSettings.Settings.referenceWidth * (calculatedWidth - dataWidget.Margin.Left - dataWidget.Width) / ScreenWidth;
+                                                    right = AppSettings.Settings.referenceWidth * (calculatedWidth - dataWidget.Margin.Left - dataWidget.Width) / ScreenWidth;
                                                 else
                                                     Logger.Log(MessageSourceType.Conversion, MessageType.Warning, "Unable to set right since allocated width is less than the widget width.");
                                                 break;
@@ -1109,14 +1109,14 @@ namespace Box2FlexConverter
                             switch (yType)
                             {
                                 case YType.CenterY:
-                                    centery = (double)AppSettings.Settings.referenceHeight * (dataWidget.Top + (dataWidget.Height / 2)) / ScreenHeight;
+                                    centery = AppSettings.Settings.referenceHeight * (dataWidget.Top + (dataWidget.Height / 2)) / ScreenHeight;
                                     break;
                                 case YType.Bottom:
-                                    bottom = (double)AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height) / ScreenHeight;
+                                    bottom = AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height) / ScreenHeight;
                                     break;
                                 case YType.Top:
                                 default:
-                                    top = (double)AppSettings.Settings.referenceHeight * (dataWidget.Top - 0) / ScreenHeight;
+                                    top = AppSettings.Settings.referenceHeight * (dataWidget.Top - 0) / ScreenHeight;
                                     break;
                             }
                         }
@@ -1126,14 +1126,14 @@ namespace Box2FlexConverter
                         switch (xType)
                         {
                             case XType.CenterX:
-                                centerx = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
+                                centerx = AppSettings.Settings.referenceWidth * (dataWidget.Left + (dataWidget.Width / 2)) / ScreenWidth;
                                 break;
                             case XType.Right:
-                                right = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width) / ScreenWidth;
+                                right = AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width) / ScreenWidth;
                                 break;
                             case XType.Left:
                             default:
-                                left = (double)AppSettings.Settings.referenceWidth * (dataWidget.Left - 0) / ScreenWidth;
+                                left = AppSettings.Settings.referenceWidth * (dataWidget.Left - 0) / ScreenWidth;
                                 break;
                         }
 
@@ -1141,14 +1141,14 @@ namespace Box2FlexConverter
                         switch (yType)
                         {
                             case YType.CenterY:
-                                centery = (double)AppSettings.Settings.referenceHeight * (dataWidget.Top + (dataWidget.Height / 2)) / ScreenHeight;
+                                centery = AppSettings.Settings.referenceHeight * (dataWidget.Top + (dataWidget.Height / 2)) / ScreenHeight;
                                 break;
                             case YType.Bottom:
-                                bottom = (double)AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height) / ScreenHeight;
+                                bottom = AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height) / ScreenHeight;
                                 break;
                             case YType.Top:
                             default:
-                                top = (double)AppSettings.Settings.referenceHeight * (dataWidget.Top - 0) / ScreenHeight;
+                                top = AppSettings.Settings.referenceHeight * (dataWidget.Top - 0) / ScreenHeight;
                                 break;
                         }
                     }
