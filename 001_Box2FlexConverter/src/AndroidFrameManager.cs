@@ -172,7 +172,7 @@ namespace Box2FlexConverter
                                 switch (orientX)
                                 {
                                     case XType.CenterX:
-                                        centerx = (100 * (leftNew + dataWidget.Width / (double)2)) / newParentWidget.Width;
+                                        centerx = (100 * (leftNew + dataWidget.Width / 2)) / newParentWidget.Width;
                                         break;
                                     case XType.Right:
                                         right = (100 * (newParentWidget.Width - leftNew - dataWidget.Width)) / newParentWidget.Width;
@@ -185,7 +185,7 @@ namespace Box2FlexConverter
                                 switch (orientY)
                                 {
                                     case YType.CenterY:
-                                        centery = (100 * (topNew + dataWidget.Height / (double)2)) / newParentWidget.Height;
+                                        centery = (100 * (topNew + dataWidget.Height / 2)) / newParentWidget.Height;
                                         break;
                                     case YType.Bottom:
                                         bottom = (100 * (newParentWidget.Height - topNew - dataWidget.Height)) / newParentWidget.Height;
@@ -203,7 +203,7 @@ namespace Box2FlexConverter
                                     switch (orientX)
                                     {
                                         case XType.CenterX:
-                                            centerx = (100 * (dataWidget.Left + dataWidget.Width / (double)2)) / parent.MatchedData.Width;
+                                            centerx = (100 * (dataWidget.Left + dataWidget.Width / 2)) / parent.MatchedData.Width;
                                             break;
                                         case XType.Right:
                                             right = (100 * (parent.MatchedData.Width - dataWidget.Left - dataWidget.Width)) / parent.MatchedData.Width;
@@ -216,7 +216,7 @@ namespace Box2FlexConverter
                                     switch (orientY)
                                     {
                                         case YType.CenterY:
-                                            centery = (100 * (dataWidget.Top + dataWidget.Height / (double)2)) / parent.MatchedData.Height;
+                                            centery = (100 * (dataWidget.Top + dataWidget.Height / 2)) / parent.MatchedData.Height;
                                             break;
                                         case YType.Bottom:
                                             bottom = (100 * (parent.MatchedData.Height - dataWidget.Top - dataWidget.Height)) / parent.MatchedData.Height;
@@ -261,7 +261,7 @@ namespace Box2FlexConverter
                             switch (orientX)
                             {
                                 case XType.CenterX:
-                                    centerx = (AppSettings.Settings.referenceWidth * (leftNew + dataWidget.Width / (double)2)) / ScreenWidth;
+                                    centerx = (AppSettings.Settings.referenceWidth * (leftNew + dataWidget.Width / 2)) / ScreenWidth;
                                     if (!codeWidget.ChangedProps.ContainsKey("Center X"))
                                     {
                                         codeWidget.ChangedProps.Add("Center X", DefaultUnit.DP);
@@ -286,7 +286,7 @@ namespace Box2FlexConverter
                             switch (orientY)
                             {
                                 case YType.CenterY:
-                                    centery = (AppSettings.Settings.referenceHeight * (topNew + dataWidget.Height / (double)2)) / ScreenHeight;
+                                    centery = (AppSettings.Settings.referenceHeight * (topNew + dataWidget.Height / 2)) / ScreenHeight;
                                     if (!codeWidget.ChangedProps.ContainsKey("Center Y"))
                                     {
                                         codeWidget.ChangedProps.Add("Center Y", DefaultUnit.DP);
@@ -316,7 +316,7 @@ namespace Box2FlexConverter
                                 case XType.CenterX:
                                     if (isParentAutoGrow)
                                     {
-                                        centerx = (AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width / (double)2)) / ScreenWidth;
+                                        centerx = (AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width / 2)) / ScreenWidth;
                                         if (!codeWidget.ChangedProps.ContainsKey("Center X"))
                                         {
                                             codeWidget.ChangedProps.Add("Center X", DefaultUnit.DP);
@@ -328,7 +328,7 @@ namespace Box2FlexConverter
                                         {
                                             codeWidget.ChangedProps.Add("Center X", DefaultUnit.PERCENTAGE);
                                         }
-                                        centerx = (100 * (dataWidget.Left + dataWidget.Width / (double)2)) / parent.MatchedData.Width;
+                                        centerx = (100 * (dataWidget.Left + dataWidget.Width / 2)) / parent.MatchedData.Width;
                                     }
                                     else
                                     {
@@ -338,11 +338,11 @@ namespace Box2FlexConverter
                                             {
                                                 codeWidget.ChangedProps.Add("Center X", DefaultUnit.PERCENTAGE);
                                             }
-                                            centerx = (100 * (dataWidget.Left + dataWidget.Width / (double)2)) / parent.MatchedData.Width;
+                                            centerx = (100 * (dataWidget.Left + dataWidget.Width / 2)) / parent.MatchedData.Width;
                                         }
                                         else
                                         {
-                                            centerx = (AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width / (double)2)) / ScreenWidth;
+                                            centerx = (AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width / 2)) / ScreenWidth;
                                         }
                                     }
                                     break;
@@ -395,7 +395,7 @@ namespace Box2FlexConverter
                                 case YType.CenterY:
                                     if (isParentAutoGrow)
                                     {
-                                        centery = (AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height / (double)2)) / ScreenHeight;
+                                        centery = (AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height / 2)) / ScreenHeight;
                                         if (!codeWidget.ChangedProps.ContainsKey("Center Y"))
                                         {
                                             codeWidget.ChangedProps.Add("Center Y", DefaultUnit.DP);
@@ -407,7 +407,7 @@ namespace Box2FlexConverter
                                         {
                                             codeWidget.ChangedProps.Add("Center Y", DefaultUnit.PERCENTAGE);
                                         }
-                                        centery = (100 * (dataWidget.Top + dataWidget.Height / (double)2)) / parent.MatchedData.Height;
+                                        centery = (100 * (dataWidget.Top + dataWidget.Height / 2)) / parent.MatchedData.Height;
                                     }
                                     else
                                     {
@@ -417,11 +417,11 @@ namespace Box2FlexConverter
                                             {
                                                 codeWidget.ChangedProps.Add("Center Y", DefaultUnit.PERCENTAGE);
                                             }
-                                            centery = (100 * (dataWidget.Top + dataWidget.Height / (double)2)) / parent.MatchedData.Height;
+                                            centery = (100 * (dataWidget.Top + dataWidget.Height / 2)) / parent.MatchedData.Height;
                                         }
                                         else
                                         {
-                                            centery = (AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height / (double)2)) / ScreenHeight;
+                                            centery = (AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height / 2)) / ScreenHeight;
                                         }
                                     }
                                     break;
@@ -544,7 +544,7 @@ namespace Box2FlexConverter
                             switch (orientX)
                             {
                                 case XType.CenterX:
-                                    centerx = dataWidget.Left + dataWidget.Width / (double)2;
+                                    centerx = dataWidget.Left + dataWidget.Width / 2;
                                     if (centerx <= 0)
                                     {
                                         centerx = double.NaN;
@@ -561,7 +561,7 @@ namespace Box2FlexConverter
                             switch (orientY)
                             {
                                 case YType.CenterY:
-                                    centery = dataWidget.Top + dataWidget.Height / (double)2;
+                                    centery = dataWidget.Top + dataWidget.Height / 2;
                                     if (centery <= 0)
                                     {
                                         centery = double.NaN;
@@ -672,7 +672,7 @@ namespace Box2FlexConverter
                                             switch (orientX)
                                             {
                                                 case XType.CenterX:
-                                                    centerx = (AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width / (double)2)) / ScreenWidth;
+                                                    centerx = (AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width / 2)) / ScreenWidth;
                                                     if (containerWidth > dataWidget.Margin.Left + dataWidget.Width)
                                                     {
                                                         right = (AppSettings.Settings.referenceWidth * (containerWidth - dataWidget.Margin.Left - dataWidget.Width)) / ScreenWidth;
@@ -759,7 +759,7 @@ namespace Box2FlexConverter
                             switch (orientX)
                             {
                                 case XType.CenterX:
-                                    centerx = (AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width / (double)2)) / ScreenWidth;
+                                    centerx = (AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width / 2)) / ScreenWidth;
                                     break;
                                 case XType.Right:
                                     right = (AppSettings.Settings.referenceWidth * (dataWidget.Left + dataWidget.Width)) / ScreenWidth;
@@ -772,7 +772,7 @@ namespace Box2FlexConverter
                             switch (orientY)
                             {
                                 case YType.CenterY:
-                                    centery = (AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height / (double)2)) / ScreenHeight;
+                                    centery = (AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height / 2)) / ScreenHeight;
                                     break;
                                 case YType.Bottom:
                                     bottom = (AppSettings.Settings.referenceHeight * (dataWidget.Top + dataWidget.Height)) / ScreenHeight;
