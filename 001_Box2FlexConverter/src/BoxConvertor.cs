@@ -1431,16 +1431,16 @@ namespace Box2FlexConverter
             }
         }
 
-        private bool SearchReferenceInContent(string ctorDeclaration, System.Text.RegularExpressions.Regex r9)
+        private bool SearchReferenceInContent(string ctorDeclaration, System.Text.RegularExpressions.Regex referenceRegex)
         {
             if (!string.IsNullOrEmpty(ctorDeclaration))
             {
-                System.Text.RegularExpressions.MatchCollection mc9 = r9.Matches(ctorDeclaration);
-                if (mc9.Count > 0)
+                System.Text.RegularExpressions.MatchCollection matches = referenceRegex.Matches(ctorDeclaration);
+                if (matches.Count > 0)
                 {
-                    foreach (System.Text.RegularExpressions.Match m9 in mc9)
+                    foreach (System.Text.RegularExpressions.Match match in matches)
                     {
-                        if (m9.Success)
+                        if (match.Success)
                         {
                             return true;
                         }
@@ -1452,14 +1452,14 @@ namespace Box2FlexConverter
 
         private bool HasReferences(CodeWidget codeWidget)
         {
-            string pattern9 = "" + codeWidget.ID + "\\." + "[0-9a-zA-Z_]+";
-            System.Text.RegularExpressions.Regex r9 = new System.Text.RegularExpressions.Regex(pattern9, System.Text.RegularExpressions.RegexOptions.Multiline);
+            string pattern = "" + codeWidget.ID + "\\." + "[0-9a-zA-Z_]+";
+            System.Text.RegularExpressions.Regex referenceRegex = new System.Text.RegularExpressions.Regex(pattern, System.Text.RegularExpressions.RegexOptions.Multiline);
             //Optimzing this. Already we have read klfiles. Hence stotre them in memory and refer them instead of reading them again and again.
             if (AppSharedData.AllSnippetsInKlFiles.Count > 0)
             {
                 foreach (string ctorDeclaration in AppSharedData.AllSnippetsInKlFiles)
                 {
-                    if (SearchReferenceInContent(ctorDeclaration, r9))
+                    if (SearchReferenceInContent(ctorDeclaration, referenceRegex))
                         return false;
                 }
             }
@@ -1471,7 +1471,7 @@ namespace Box2FlexConverter
                     foreach (WidgetsFile fileWidgets in files)
                     {
                         string content = File.ReadAllText(fileWidgets.fileFullPath);
-                        if (SearchReferenceInContent(content, r9))
+                        if (SearchReferenceInContent(content, referenceRegex))
                             return false;
                     }
                 }
