@@ -750,12 +750,12 @@ namespace Box2FlexConverter
                                         {
                                             if (child.IsHorizontallyCenterAligned)
                                             {
-                                                double type = currentWeight + child.Margin.Left + (child.containerWeight.Value - (child.Margin.Left + child.Margin.Right)) / 2;
+                                                double centerX = currentWeight + child.Margin.Left + (child.containerWeight.Value - (child.Margin.Left + child.Margin.Right)) / 2;
                                                 if (string.IsNullOrEmpty(child.CenterX))
                                                 {
                                                     if (child.MatchedData == null)
                                                     {
-                                                        child.CenterX = type.ToString();
+                                                        child.CenterX = centerX.ToString();
                                                         if (!child.ChangedProps.ContainsKey("Center X"))
                                                         {
                                                             child.ChangedProps.Add("Center X", DefaultUnit.PERCENTAGE);
@@ -767,10 +767,10 @@ namespace Box2FlexConverter
                                             {
                                                 if (string.IsNullOrEmpty(child.Right))
                                                 {
-                                                    double type = totalWeight - (currentWeight + child.containerWeight.Value - child.Margin.Right);
+                                                    double right = totalWeight - (currentWeight + child.containerWeight.Value - child.Margin.Right);
                                                     if (child.MatchedData == null)
                                                     {
-                                                        child.Right = type.ToString();
+                                                        child.Right = right.ToString();
                                                         if (!child.ChangedProps.ContainsKey("Right"))
                                                         {
                                                             child.ChangedProps.Add("Right", DefaultUnit.PERCENTAGE);
@@ -784,8 +784,8 @@ namespace Box2FlexConverter
                                                 {
                                                     if (child.MatchedData == null)
                                                     {
-                                                        double type = currentWeight + child.Margin.Left;
-                                                        child.Left = type.ToString();
+                                                        double left = currentWeight + child.Margin.Left;
+                                                        child.Left = left.ToString();
                                                         if (!child.ChangedProps.ContainsKey("Left"))
                                                         {
                                                             child.ChangedProps.Add("Left", DefaultUnit.PERCENTAGE);
