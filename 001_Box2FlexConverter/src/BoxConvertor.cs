@@ -342,10 +342,10 @@ namespace Box2FlexConverter
                     {
                         if (codeWidget.IsSegment)
                         {
-                            WidgetData dChild1 = GetChildDataWidgetByID(codeWidget.Children[i].ID, dataWidget, true);
-                            if (dChild1 != null)
+                            WidgetData nestedChild = GetChildDataWidgetByID(codeWidget.Children[i].ID, dataWidget, true);
+                            if (nestedChild != null)
                             {
-                                if (FindBestMatch(codeWidget.Children[i], dChild1))
+                                if (FindBestMatch(codeWidget.Children[i], nestedChild))
                                 {
                                     isChildMatched = true;
                                 }
@@ -428,9 +428,9 @@ namespace Box2FlexConverter
                         return dWidget;
                     if (recursive)
                     {
-                        WidgetData dWidget1 = GetChildDataWidgetByID(id, dWidget, recursive);
-                        if (dWidget1 != null)
-                            return dWidget1;
+                        WidgetData nestedWidget = GetChildDataWidgetByID(id, dWidget, recursive);
+                        if (nestedWidget != null)
+                            return nestedWidget;
                     }
                 }
             }
