@@ -1134,7 +1134,6 @@ namespace Box2FlexConverter
 
         private void InitializeForMatch(CodeWidget codeWidget)
         {
-            WidgetData matchData = codeWidget.MatchedData;
             SetTargetBoxType(codeWidget);
             if (AppSettings.Settings.removeUnnecessaryBoxes && codeWidget is XmlWidget)
             {
