@@ -132,19 +132,19 @@ namespace Box2FlexConverter
 
                 if (orphoneDataWidgets != null && orphoneDataWidgets.Count > 0)
                 {
-                    UnMatchedXMLWidgets UnMatchedWidgets = new UnMatchedXMLWidgets();
+                    UnMatchedXMLWidgets unMatchedXmlWidgets = new UnMatchedXMLWidgets();
                     StringBuilder sb = new StringBuilder();
                     string currentXMLFile = "";
-                    foreach (var temp in orphoneDataWidgets)
+                    foreach (var dataWidget in orphoneDataWidgets)
                     {
-                        if (!string.IsNullOrEmpty(temp.Path) && temp.Path.Contains("-") &&  currentXMLFile != temp.Path.Split('-')[0])
+                        if (!string.IsNullOrEmpty(dataWidget.Path) && dataWidget.Path.Contains("-") &&  currentXMLFile != dataWidget.Path.Split('-')[0])
                         {
-                            currentXMLFile = temp.Path.Split('-')[0];
+                            currentXMLFile = dataWidget.Path.Split('-')[0];
                             sb.Append(@"\\" + currentXMLFile);
                             sb.AppendLine();
                         }
 
-                        sb.Append(UnMatchedWidgets.Parse(temp));
+                        sb.Append(unMatchedXmlWidgets.Parse(dataWidget));
                         sb.AppendLine();
                     }
                     AppSharedData.UnMatchedXMLData = sb.ToString();
@@ -197,16 +197,16 @@ namespace Box2FlexConverter
                     {
                         if (widget.IsMatched)
                         {
-                            var _childrens = widget.Children.Where(d => !d.IsMatched).ToList();
-                            if (_childrens.Count > 0)
+                            var unMatchedChildren = widget.Children.Where(d => !d.IsMatched).ToList();
+                            if (unMatchedChildren.Count > 0)
                             {
-                                foreach (WidgetData _widget in _childrens)
+                                foreach (WidgetData childWidget in unMatchedChildren)
                                 {
-                                    if(!orphoneDataWidgets.Contains(_widget)) orphoneDataWidgets.Add(_widget);
-                                    CodeWidget foundCodeWidget = widgetsFile.AllWidgetCtors.Find(tempWidget => tempWidget.ID == _widget.ID);
+                                    if(!orphoneDataWidgets.Contains(childWidget)) orphoneDataWidgets.Add(childWidget);
+                                    CodeWidget foundCodeWidget = widgetsFile.AllWidgetCtors.Find(tempWidget => tempWidget.ID == childWidget.ID);
                                     if (foundCodeWidget != null)
                                     {
-                                        ApplyMatchedWidget(foundCodeWidget, _widget);
+                                        ApplyMatchedWidget(foundCodeWidget, childWidget);
                                     }
                                 }
                             }
@@ -243,10 +243,10 @@ namespace Box2FlexConverter
                 dataWidget.IsMatched = true;
                 for (int i = 0; i < codeWidget.Children.Count; i++)
                 {
-                    var codewidget2data = GetChildDataWidgetByID(codeWidget.Children[i].ID, dataWidget, false);
-                    if (codewidget2data != null)
+                    var childDataWidget = GetChildDataWidgetByID(codeWidget.Children[i].ID, dataWidget, false);
+                    if (childDataWidget != null)
                     {
-                        ApplyMatchedWidget(codeWidget.Children[i], codewidget2data);
+                        ApplyMatchedWidget(codeWidget.Children[i], childDataWidget);
                     }
                 }
                 if (codeWidget.IsSegment)
@@ -355,9 +355,9 @@ namespace Box2FlexConverter
             {
                 for (int i = 0; i < actualWidget.Children.Count; i++)
                 {
-                    var clonedWidget1 = CloneTemplate(actualWidget.Children[i], formID);
-                    clonedWidget1.Parent = codeWidget;
-                    codeWidget.Children.Add(clonedWidget1);
+                    var clonedChild = CloneTemplate(actualWidget.Children[i], formID);
+                    clonedChild.Parent = codeWidget;
+                    codeWidget.Children.Add(clonedChild);
                 }
             }
             return codeWidget;
