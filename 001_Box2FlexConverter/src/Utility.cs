@@ -8,19 +8,19 @@ namespace Box2FlexConverter
     {
         public UnMatchedXMLWidgets() { }
 
-        private bool checkIsParentAutogrow(Framework.WidgetData parentJSWidget)
+        private bool checkIsParentAutogrow(Framework.WidgetData parentDataWidget)
         {
             bool autogrow = false;
-            if (parentJSWidget != null)
+            if (parentDataWidget != null)
             {
-                if (parentJSWidget.VaryingHeights != null && parentJSWidget.VaryingHeights.Count > 0)
+                if (parentDataWidget.VaryingHeights != null && parentDataWidget.VaryingHeights.Count > 0)
                 {
                     autogrow = true;
                 }
                 else if (AppSettings.Settings.setChildHeightToPreferred
-                && parentJSWidget != parentJSWidget.Parent)//Autogrow is calculated from the parent's autogrow properties
+                && parentDataWidget != parentDataWidget.Parent)//Autogrow is calculated from the parent's autogrow properties
                 {
-                    return checkIsParentAutogrow(parentJSWidget.Parent);
+                    return checkIsParentAutogrow(parentDataWidget.Parent);
                 }
             }
             return autogrow;
