@@ -475,27 +475,27 @@ namespace Box2FlexConverter
             return null;
         }
 
-        private void SetTargetBoxType(CodeWidget foundJsWidget)
+        private void SetTargetBoxType(CodeWidget codeWidget)
         {
-            if (foundJsWidget == null)
+            if (codeWidget == null)
                 return;
 
-            WidgetData matchData = foundJsWidget.MatchedData;
+            WidgetData matchData = codeWidget.MatchedData;
             if (matchData == null)
             {
                 if (AppSettings.Settings.BoxConvertionType == BoxType.Auto)
                 {
-                    foundJsWidget.TargetBoxType = BoxType.EachBoxAsHVFlex;
+                    codeWidget.TargetBoxType = BoxType.EachBoxAsHVFlex;
                 }
                 else
                 {
-                    foundJsWidget.TargetBoxType = AppSettings.Settings.BoxConvertionType;
+                    codeWidget.TargetBoxType = AppSettings.Settings.BoxConvertionType;
                 }
             }
             else
             {
                 BoxType boxType = BoxType.EachBoxAsFreeFormFlex;
-                if (foundJsWidget.IsForm)
+                if (codeWidget.IsForm)
                 {
                     if (AppSettings.Settings.FormConvertionType == FormType.FLex_VerticalForm)
                         boxType = BoxType.EachBoxAsHVFlex;
@@ -512,7 +512,7 @@ namespace Box2FlexConverter
                     }
                     if(boxType!= BoxType.EachBoxAsHVFlex)
                     {
-                        foreach (CodeWidget childWidget in foundJsWidget.Children)
+                        foreach (CodeWidget childWidget in codeWidget.Children)
                         {
                             if(childWidget.IsBoxOrTab && !string.IsNullOrEmpty(childWidget.BoxPosition))
                             {
@@ -533,22 +533,22 @@ namespace Box2FlexConverter
                         }
                     }
 
-                    foundJsWidget.TargetBoxType = boxType;
+                    codeWidget.TargetBoxType = boxType;
                 }
-                else if (foundJsWidget.IsChildContainer)
+                else if (codeWidget.IsChildContainer)
                 {
                     if (AppSettings.Settings.BoxConvertionType == BoxType.EachBoxAsHVFlex)
                         boxType = BoxType.EachBoxAsHVFlex;
                     else if (AppSettings.Settings.BoxConvertionType == BoxType.Auto)
                     {
                         WidgetData data = matchData;
-                        if(foundJsWidget.IsSegment && matchData.Children.Count>0)
+                        if(codeWidget.IsSegment && matchData.Children.Count>0)
                         {
-                            data = matchData.Children.Find(x=>x.ID.StartsWith(foundJsWidget.ID));
+                            data = matchData.Children.Find(x=>x.ID.StartsWith(codeWidget.ID));
                             if (data == null)
                                 data = matchData;
                         }
-                        if (foundJsWidget.IsHorizontalContainer)
+                        if (codeWidget.IsHorizontalContainer)
                         {
                             foreach (WidgetData child in data.Children)
                             {
@@ -559,7 +559,7 @@ namespace Box2FlexConverter
                                 }
                             }
                         }
-                        else if (foundJsWidget.IsVerticalContainer)
+                        else if (codeWidget.IsVerticalContainer)
                         {
                             foreach (WidgetData child in data.Children)
                             {
@@ -573,7 +573,7 @@ namespace Box2FlexConverter
                     }
                     if (boxType != BoxType.EachBoxAsHVFlex)
                     {
-                        foreach (CodeWidget childWidget in foundJsWidget.Children)
+                        foreach (CodeWidget childWidget in codeWidget.Children)
                         {
                             if (childWidget.IsBoxOrTab && !string.IsNullOrEmpty(childWidget.BoxPosition))
                             {
@@ -594,17 +594,17 @@ namespace Box2FlexConverter
                         }
                     }
 
-                    foundJsWidget.TargetBoxType = boxType;
+                    codeWidget.TargetBoxType = boxType;
                 }
                 else
                 {
-                    if (foundJsWidget.NewParent != null)
+                    if (codeWidget.NewParent != null)
                     {
-                        foundJsWidget.TargetBoxType = foundJsWidget.NewParent.TargetBoxType;
+                        codeWidget.TargetBoxType = codeWidget.NewParent.TargetBoxType;
                     }
-                    else if (foundJsWidget.Parent != null)
+                    else if (codeWidget.Parent != null)
                     {
-                        foundJsWidget.TargetBoxType = foundJsWidget.Parent.TargetBoxType;
+                        codeWidget.TargetBoxType = codeWidget.Parent.TargetBoxType;
                     }
                 }
 
