@@ -95,8 +95,8 @@ namespace Box2FlexConverter
                 //seeting form and popups flags
                 if (Type == "kForm" || Type == "kForm2")
                 {
-                    XmlNode modeWidget = XmlNode.ParentNode.SelectSingleNode("mode");
-                    if (modeWidget.InnerText == "1")
+                    XmlNode modeNode = XmlNode.ParentNode.SelectSingleNode("mode");
+                    if (modeNode.InnerText == "1")
                     {
                         IsPopup = true;
                         IsForm = false;
@@ -618,14 +618,14 @@ namespace Box2FlexConverter
                     using (var sreader =
                         new XmlTextReader(new StringReader("<event_onTouchEnd></event_onTouchEnd>")))
                     {
-                        XmlNode onTouchEndBox = XmlNode.OwnerDocument.ReadNode(sreader);
+                        XmlNode onTouchEndNode = XmlNode.OwnerDocument.ReadNode(sreader);
                         for (int i = actions.Count - 1; i >= 0; i--)
                         {
-                            onTouchEndBox.PrependChild(actions[i]);
+                            onTouchEndNode.PrependChild(actions[i]);
                         }
 
                         //ADD ON TOUCH END NODE
-                        XmlNode.AppendChild(onTouchEndBox);
+                        XmlNode.AppendChild(onTouchEndNode);
                     }
                 }
 
