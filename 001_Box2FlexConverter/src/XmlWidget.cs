@@ -179,15 +179,15 @@ namespace Box2FlexConverter
                 if (sizePercentNode != null)
                 {
                     XmlNode weightNodeWidth = sizePercentNode.SelectSingleNode("width");
-                    double weightWidth = double.NaN;
-                    if (double.TryParse(weightNodeWidth.InnerText, out weightWidth))
+                    double weight = double.NaN;
+                    if (double.TryParse(weightNodeWidth.InnerText, out weight))
                     {
-                        containerWeightWidth = weightWidth;
+                        containerWeightWidth = weight;
                     }
                     XmlNode weightNodeHeight = sizePercentNode.SelectSingleNode("height");
-                    if (double.TryParse(weightNodeHeight.InnerText, out weightWidth))
+                    if (double.TryParse(weightNodeHeight.InnerText, out weight))
                     {
-                        containerWeightHeight = weightWidth;
+                        containerWeightHeight = weight;
                     }
                 }
 
@@ -196,15 +196,15 @@ namespace Box2FlexConverter
                 if (locationNode != null)
                 {
                     XmlNode locationXNode = locationNode.SelectSingleNode("x");
-                    double locationX = double.NaN;
-                    if (double.TryParse(locationXNode.InnerText, out locationX))
+                    double coordinate = double.NaN;
+                    if (double.TryParse(locationXNode.InnerText, out coordinate))
                     {
-                        location.X = locationX;
+                        location.X = coordinate;
                     }
                     XmlNode locationYNode = locationNode.SelectSingleNode("y");
-                    if (double.TryParse(locationYNode.InnerText, out locationX))
+                    if (double.TryParse(locationYNode.InnerText, out coordinate))
                     {
-                        location.Y = locationX;
+                        location.Y = coordinate;
                     }
                 }
 
