@@ -348,22 +348,22 @@ namespace Box2FlexConverter
 
                 if (marginXML != null && marginXML.Count > 0)
                 {
-                    double i = double.NaN;
-                    if (double.TryParse(marginXML[0].InnerText, out i))
+                    double margin = double.NaN;
+                    if (double.TryParse(marginXML[0].InnerText, out margin))
                     {
-                        Margin.Left = i;
+                        Margin.Left = margin;
                     }
-                    if (double.TryParse(marginXML[1].InnerText, out i))
+                    if (double.TryParse(marginXML[1].InnerText, out margin))
                     {
-                        Margin.Top = i;
+                        Margin.Top = margin;
                     }
-                    if (double.TryParse(marginXML[2].InnerText, out i))
+                    if (double.TryParse(marginXML[2].InnerText, out margin))
                     {
-                        Margin.Right = i;
+                        Margin.Right = margin;
                     }
-                    if (double.TryParse(marginXML[3].InnerText, out i))
+                    if (double.TryParse(marginXML[3].InnerText, out margin))
                     {
-                        Margin.Bottom = i;
+                        Margin.Bottom = margin;
                     }
                     if (paddingInPixelNode != null)
                     {
