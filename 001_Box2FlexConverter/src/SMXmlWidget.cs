@@ -1181,12 +1181,12 @@ namespace Box2FlexConverter
                 if (IsRemoved)
                 {
                     //search ancestors for non-removed widgets and attach the children under that.
-                    CodeWidget p = Parent;
-                    while (p != null)
+                    CodeWidget ancestor = Parent;
+                    while (ancestor != null)
                     {
-                        if (p.IsRemoved)
+                        if (ancestor.IsRemoved)
                         {
-                            p = p.Parent;
+                            ancestor = ancestor.Parent;
                         }
                         else
                         {
@@ -1194,9 +1194,9 @@ namespace Box2FlexConverter
                         }
                     }
                     XmlNodeList childrenNodes = XmlNode.SelectNodes("children/*");
-                    if (childrenNodes != null && p != null)
+                    if (childrenNodes != null && ancestor != null)
                     {
-                        XmlNode parentNode = (p as XmlWidget).XmlNode;
+                        XmlNode parentNode = (ancestor as XmlWidget).XmlNode;
                         if (parentNode != null)
                         {
                             XmlNode parentChildren = parentNode.SelectSingleNode("children");
