@@ -221,10 +221,10 @@ namespace Box2FlexConverter
                         location.Y = pointValue;
                     }
                 }
-                XmlNode formLevelWidget = XmlNode.SelectSingleNode("screenLevelWidget");
-                if (formLevelWidget != null)
+                XmlNode screenLevelWidgetNode = XmlNode.SelectSingleNode("screenLevelWidget");
+                if (screenLevelWidgetNode != null)
                 {
-                    if (formLevelWidget.InnerText.ToLower() == "true")
+                    if (screenLevelWidgetNode.InnerText.ToLower() == "true")
                     {
                         IsScreenLevelWidget = true;
                     }
@@ -233,10 +233,10 @@ namespace Box2FlexConverter
                         IsScreenLevelWidget = false;
                     }
                 }
-                XmlNode isBoxInPercent = XmlNode.SelectSingleNode("usePercent");
-                if (isBoxInPercent != null)
+                XmlNode usePercentNode = XmlNode.SelectSingleNode("usePercent");
+                if (usePercentNode != null)
                 {
-                    if (isBoxInPercent.InnerText.ToLower() == "true")
+                    if (usePercentNode.InnerText.ToLower() == "true")
                     {
                         IsPercentBox = true;
                     }
