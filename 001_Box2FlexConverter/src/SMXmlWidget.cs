@@ -318,17 +318,17 @@ namespace Box2FlexConverter
                 XmlNodeList marginXML = XmlNode.SelectNodes("_margin_/*");
                 XmlNode paddingInPixelNode = XmlNode.SelectSingleNode("margininpixel");
 
-                XmlNode platFormNode = XmlNode.SelectSingleNode(AppSettings.Settings.PlatformSettings.Name);
-                if (platFormNode != null)
+                XmlNode platformNode = XmlNode.SelectSingleNode(AppSettings.Settings.PlatformSettings.Name);
+                if (platformNode != null)
                 {
-                    XmlNodeList metroPadding = platFormNode.SelectNodes("_margin_/*");
-                    XmlNode metroPaddingInpixelNode = platFormNode.SelectSingleNode("marginInPixel");
-                    if (metroPadding != null && metroPadding.Count > 0)
+                    XmlNodeList platformPadding = platformNode.SelectNodes("_margin_/*");
+                    XmlNode platformPaddingInPixelNode = platformNode.SelectSingleNode("marginInPixel");
+                    if (platformPadding != null && platformPadding.Count > 0)
                     {
-                        marginXML = metroPadding;
-                        paddingInPixelNode = metroPaddingInpixelNode;
+                        marginXML = platformPadding;
+                        paddingInPixelNode = platformPaddingInPixelNode;
                     }
-                    XmlNodeList displayOrientationNode = platFormNode.SelectNodes("displayOrientation/*");
+                    XmlNodeList displayOrientationNode = platformNode.SelectNodes("displayOrientation/*");
                     if (displayOrientationNode != null && displayOrientationNode.Count > 0)
                     {
                         if (!String.IsNullOrWhiteSpace(displayOrientationNode[0].InnerText))
