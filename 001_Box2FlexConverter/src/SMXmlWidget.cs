@@ -191,19 +191,19 @@ namespace Box2FlexConverter
                 XmlNode containerweightNode = XmlNode.SelectSingleNode("containerweight");
                 if (containerweightNode != null)
                 {
-                    double cw = double.NaN;
-                    if (double.TryParse(containerweightNode.InnerText, out cw))
+                    double weightWidth = double.NaN;
+                    if (double.TryParse(containerweightNode.InnerText, out weightWidth))
                     {
-                        containerWeightWidth = cw;
+                        containerWeightWidth = weightWidth;
                     }
                 }
                 XmlNode containerHeightNode = XmlNode.SelectSingleNode("containerheight");
                 if (containerHeightNode != null)
                 {
-                    double ch = double.NaN;
-                    if (double.TryParse(containerHeightNode.InnerText, out ch))
+                    double weightHeight = double.NaN;
+                    if (double.TryParse(containerHeightNode.InnerText, out weightHeight))
                     {
-                        containerWeightHeight = ch;
+                        containerWeightHeight = weightHeight;
                     }
                 }
                 XmlNode locationNode = XmlNode.SelectSingleNode("location");
