@@ -673,7 +673,7 @@ namespace Box2FlexConverter
                             valueNode.InnerText = "preferred";
                             if (IsFlex || IsSegment)
                             {
-                                addAutomodeKey(XmlNode);
+                                AddAutoGrowModeKey(XmlNode);
                             }
                         }
                         _heightNode.RemoveChild(propNode);
@@ -1213,7 +1213,7 @@ namespace Box2FlexConverter
             }
         }
 
-        private void addAutomodeKey(XmlNode xmlNode)
+        private void AddAutoGrowModeKey(XmlNode xmlNode)
         {
             // Add autogrowmode property.
             XmlNode node = null;
