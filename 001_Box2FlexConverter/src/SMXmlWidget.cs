@@ -555,7 +555,7 @@ namespace Box2FlexConverter
                 // Row height
                 if (_rowHeightNode != null && !string.IsNullOrEmpty(rowHeight))
                 {
-                    if (!rowHeight.ToString().ToLower().Contains("nan"))
+                    if (!rowHeight.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _rowHeightNode.ChildNodes[0];
                         XmlNode typeNode = _rowHeightNode.ChildNodes[1];
@@ -596,7 +596,7 @@ namespace Box2FlexConverter
                 // Row width
                 if (_rowWidthNode != null && !string.IsNullOrEmpty(rowWidth))
                 {
-                    if (!rowWidth.ToString().ToLower().Contains("nan"))
+                    if (!rowWidth.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _rowWidthNode.ChildNodes[0];
                         XmlNode typeNode = _rowWidthNode.ChildNodes[1];
@@ -639,7 +639,7 @@ namespace Box2FlexConverter
                 // Height
                 if (_heightNode != null && !string.IsNullOrEmpty(height))
                 {
-                    if (!height.ToString().ToLower().Contains("nan"))
+                    if (!height.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _heightNode.ChildNodes[0];
                         XmlNode typeNode = _heightNode.ChildNodes[1];
@@ -686,7 +686,7 @@ namespace Box2FlexConverter
                 // MinHeight
                 if (_minHeightNode != null && !string.IsNullOrEmpty(minHeight))
                 {
-                    if (!minHeight.ToString().ToLower().Contains("nan"))
+                    if (!minHeight.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _minHeightNode.ChildNodes[0];
                         XmlNode typeNode = _minHeightNode.ChildNodes[1];
@@ -727,7 +727,7 @@ namespace Box2FlexConverter
                 // MaxHeight
                 if (_maxHeightNode != null && !string.IsNullOrEmpty(maxHeight))
                 {
-                    if (!maxHeight.ToString().ToLower().Contains("nan"))
+                    if (!maxHeight.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _maxHeightNode.ChildNodes[0];
                         XmlNode typeNode = _maxHeightNode.ChildNodes[1];
@@ -768,7 +768,7 @@ namespace Box2FlexConverter
                 // Width
                 if (_widthNode != null && !string.IsNullOrEmpty(width))
                 {
-                    if (!width.ToString().ToLower().Contains("nan"))
+                    if (!width.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _widthNode.ChildNodes[0];
                         XmlNode typeNode = _widthNode.ChildNodes[1];
@@ -810,7 +810,7 @@ namespace Box2FlexConverter
                 // MinWidth
                 if (_minWidthNode != null && !string.IsNullOrEmpty(minWidth))
                 {
-                    if (!minWidth.ToString().ToLower().Contains("nan"))
+                    if (!minWidth.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _minWidthNode.ChildNodes[0];
                         XmlNode typeNode = _minWidthNode.ChildNodes[1];
@@ -850,7 +850,7 @@ namespace Box2FlexConverter
                 // MaxWidth
                 if (_maxWidthNode != null && !string.IsNullOrEmpty(maxWidth))
                 {
-                    if (!maxWidth.ToString().ToLower().Contains("nan"))
+                    if (!maxWidth.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _maxWidthNode.ChildNodes[0];
                         XmlNode typeNode = _maxWidthNode.ChildNodes[1];
@@ -890,7 +890,7 @@ namespace Box2FlexConverter
                 // Top
                 if (_topNode != null && !string.IsNullOrEmpty(top))
                 {
-                    if (!top.ToString().ToLower().Contains("nan"))
+                    if (!top.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _topNode.ChildNodes[0];
                         XmlNode typeNode = _topNode.ChildNodes[1];
@@ -931,7 +931,7 @@ namespace Box2FlexConverter
                 // Bottom
                 if (_bottomNode != null && !string.IsNullOrEmpty(bottom))
                 {
-                    if (!bottom.ToString().ToLower().Contains("nan"))
+                    if (!bottom.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _bottomNode.ChildNodes[0];
                         XmlNode typeNode = _bottomNode.ChildNodes[1];
@@ -968,7 +968,7 @@ namespace Box2FlexConverter
                 // Left
                 if (_leftNode != null && !string.IsNullOrEmpty(left))
                 {
-                    if (!left.ToString().ToLower().Contains("nan"))
+                    if (!left.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _leftNode.ChildNodes[0];
                         XmlNode typeNode = _leftNode.ChildNodes[1];
@@ -1009,7 +1009,7 @@ namespace Box2FlexConverter
                 // Right
                 if (_rightNode != null && !string.IsNullOrEmpty(right))
                 {
-                    if (!right.ToString().ToLower().Contains("nan"))
+                    if (!right.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _rightNode.ChildNodes[0];
                         XmlNode typeNode = _rightNode.ChildNodes[1];
@@ -1046,7 +1046,7 @@ namespace Box2FlexConverter
                 // CenterX
                 if (_centerXNode != null && !string.IsNullOrEmpty(centerX))
                 {
-                    if (!centerX.ToString().ToLower().Contains("nan"))
+                    if (!centerX.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _centerXNode.ChildNodes[0];
                         XmlNode typeNode = _centerXNode.ChildNodes[1];
@@ -1083,7 +1083,7 @@ namespace Box2FlexConverter
                 // CenterY
                 if (_centerYNode != null && !string.IsNullOrEmpty(centerY))
                 {
-                    if (!centerY.ToString().ToLower().Contains("nan"))
+                    if (!centerY.ToLower().Contains("nan"))
                     {
                         XmlNode propNode = _centerYNode.ChildNodes[0];
                         XmlNode typeNode = _centerYNode.ChildNodes[1];
@@ -1236,7 +1236,7 @@ namespace Box2FlexConverter
             // Height
             if (_heightNode != null && !string.IsNullOrEmpty(height))
             {
-                if (!height.ToString().ToLower().Contains("nan"))
+                if (!height.ToLower().Contains("nan"))
                 {
                     XmlNode propNode = _heightNode.ChildNodes[0];
                     XmlNode typeNode = _heightNode.ChildNodes[1];
@@ -1283,7 +1283,7 @@ namespace Box2FlexConverter
             // Width
             if (_widthNode != null && !string.IsNullOrEmpty(width))
             {
-                if (!width.ToString().ToLower().Contains("nan"))
+                if (!width.ToLower().Contains("nan"))
                 {
                     XmlNode propNode = _widthNode.ChildNodes[0];
                     XmlNode typeNode = _widthNode.ChildNodes[1];
@@ -1330,7 +1330,7 @@ namespace Box2FlexConverter
             // Top
             if (_topNode != null && !string.IsNullOrEmpty(top))
             {
-                if (!top.ToString().ToLower().Contains("nan"))
+                if (!top.ToLower().Contains("nan"))
                 {
                     XmlNode propNode = _topNode.ChildNodes[0];
                     XmlNode typeNode = _topNode.ChildNodes[1];
@@ -1375,7 +1375,7 @@ namespace Box2FlexConverter
             // Bottom
             if (_bottomNode != null && !string.IsNullOrEmpty(bottom))
             {
-                if (!bottom.ToString().ToLower().Contains("nan"))
+                if (!bottom.ToLower().Contains("nan"))
                 {
                     XmlNode propNode = _bottomNode.ChildNodes[0];
                     XmlNode typeNode = _bottomNode.ChildNodes[1];
@@ -1421,7 +1421,7 @@ namespace Box2FlexConverter
             // Left
             if (_leftNode != null && !string.IsNullOrEmpty(left))
             {
-                if (!left.ToString().ToLower().Contains("nan"))
+                if (!left.ToLower().Contains("nan"))
                 {
                     XmlNode propNode = _leftNode.ChildNodes[0];
                     XmlNode typeNode = _leftNode.ChildNodes[1];
@@ -1467,7 +1467,7 @@ namespace Box2FlexConverter
             // Right
             if (_rightNode != null && !string.IsNullOrEmpty(right))
             {
-                if (!right.ToString().ToLower().Contains("nan"))
+                if (!right.ToLower().Contains("nan"))
                 {
                     XmlNode propNode = _rightNode.ChildNodes[0];
                     XmlNode typeNode = _rightNode.ChildNodes[1];
@@ -1512,7 +1512,7 @@ namespace Box2FlexConverter
             // CenterX
             if (_centerXNode != null && !string.IsNullOrEmpty(centerX))
             {
-                if (!centerX.ToString().ToLower().Contains("nan"))
+                if (!centerX.ToLower().Contains("nan"))
                 {
                     XmlNode propNode = _centerXNode.ChildNodes[0];
                     XmlNode typeNode = _centerXNode.ChildNodes[1];
@@ -1558,7 +1558,7 @@ namespace Box2FlexConverter
             // CenterY
             if (_centerYNode != null && !string.IsNullOrEmpty(centerY))
             {
-                if (!centerY.ToString().ToLower().Contains("nan"))
+                if (!centerY.ToLower().Contains("nan"))
                 {
                     XmlNode propNode = _centerYNode.ChildNodes[0];
                     XmlNode typeNode = _centerYNode.ChildNodes[1];

@@ -482,16 +482,16 @@ namespace Box2FlexConverter
 
                 if (rowHeightNode != null && !string.IsNullOrEmpty(rowHeight))
                 {
-                    if (!rowHeight.ToString().ToLower().Contains("nan"))
+                    if (!rowHeight.ToLower().Contains("nan"))
                     {
-                        rowHeightNode.InnerText = rowHeight.ToString();
+                        rowHeightNode.InnerText = rowHeight;
                     }
                 }
                 if (rowWidthNode != null && !string.IsNullOrEmpty(rowWidth))
                 {
-                    if (!rowWidth.ToString().ToLower().Contains("nan"))
+                    if (!rowWidth.ToLower().Contains("nan"))
                     {
-                        rowWidthNode.InnerText = rowWidth.ToString();
+                        rowWidthNode.InnerText = rowWidth;
                     }
                 }
 
@@ -501,21 +501,21 @@ namespace Box2FlexConverter
 
                 if (heightNode != null && !string.IsNullOrEmpty(height))
                 {
-                    if (!height.ToString().ToLower().Contains("nan"))
+                    if (!height.ToLower().Contains("nan"))
                     {
-                        heightNode.InnerText = height.ToString();
+                        heightNode.InnerText = height;
                     }
                 }
                 if (minHeightNode != null && !string.IsNullOrEmpty(minHeight))
                 {
-                    if (!minHeight.ToString().ToLower().Contains("nan"))
+                    if (!minHeight.ToLower().Contains("nan"))
                     {
                         minHeightNode.InnerText = minHeight;
                     }
                 }
                 if (maxHeightNode != null && !string.IsNullOrEmpty(maxHeight))
                 {
-                    if (!maxHeight.ToString().ToLower().Contains("nan"))
+                    if (!maxHeight.ToLower().Contains("nan"))
                     {
                         maxHeightNode.InnerText = maxHeight;
                     }
@@ -523,63 +523,63 @@ namespace Box2FlexConverter
 
                 if (widthNode != null && !string.IsNullOrEmpty(width))
                 {
-                    if (!width.ToString().ToLower().Contains("nan"))
+                    if (!width.ToLower().Contains("nan"))
                     {
                         widthNode.InnerText = width;
                     }
                 }
                 if (minWidthNode != null && !string.IsNullOrEmpty(minWidth))
                 {
-                    if (!minWidth.ToString().ToLower().Contains("nan"))
+                    if (!minWidth.ToLower().Contains("nan"))
                     {
                         minWidthNode.InnerText = minWidth;
                     }
                 }
                 if (maxWidthNode != null && !string.IsNullOrEmpty(maxWidth))
                 {
-                    if (!maxWidth.ToString().ToLower().Contains("nan"))
+                    if (!maxWidth.ToLower().Contains("nan"))
                     {
                         maxWidthNode.InnerText = maxWidth;
                     }
                 }
                 if (topNode != null && !string.IsNullOrEmpty(top))
                 {
-                    if (!top.ToString().ToLower().Contains("nan"))
+                    if (!top.ToLower().Contains("nan"))
                     {
                         topNode.InnerText = top;
                     }
                 }
                 if (leftNode != null && !string.IsNullOrEmpty(left))
                 {
-                    if (!left.ToString().ToLower().Contains("nan"))
+                    if (!left.ToLower().Contains("nan"))
                     {
                         leftNode.InnerText = left;
                     }
                 }
                 if (rightNode != null && !string.IsNullOrEmpty(right))
                 {
-                    if (!right.ToString().ToLower().Contains("nan"))
+                    if (!right.ToLower().Contains("nan"))
                     {
                         rightNode.InnerText = right;
                     }
                 }
                 if (bottomNode != null && !string.IsNullOrEmpty(bottom))
                 {
-                    if (!bottom.ToString().ToLower().Contains("nan"))
+                    if (!bottom.ToLower().Contains("nan"))
                     {
                         bottomNode.InnerText = bottom;
                     }
                 }
                 if (centerXNode != null && !string.IsNullOrEmpty(centerX))
                 {
-                    if (!centerX.ToString().ToLower().Contains("nan"))
+                    if (!centerX.ToLower().Contains("nan"))
                     {
                         centerXNode.InnerText = centerX;
                     }
                 }
                 if (centerYNode != null && !string.IsNullOrEmpty(centerY))
                 {
-                    if (!centerY.ToString().ToLower().Contains("nan"))
+                    if (!centerY.ToLower().Contains("nan"))
                     {
                         centerYNode.InnerText = centerY;
                     }
