@@ -174,7 +174,7 @@ namespace Framework
 
         public bool Merge(AppData newAppData)
         {
-            bool data_save = false;
+            bool merged = false;
 
             try {
                 if (newAppData != null)
@@ -183,26 +183,26 @@ namespace Framework
 
                     foreach (var widget in newAppData.AllWidgets)
                     {
-                        bool matched = true;
+                        bool isNew = true;
                         foreach (var item in this.AllWidgets)
                         {
                             if (item.ID == widget.ID)
                             {
                                 this.MatchWidgetData(item, widget);
-                                matched = false;
+                                isNew = false;
                                 break;
                             }
 
                         }
 
-                        if (matched)
+                        if (isNew)
                         {
                             this.newCount++;
                             this.AllWidgets.Add(widget);
                         }
 
                     }
-                    data_save = true;
+                    merged = true;
                 }
             }
             catch (Exception ex)
@@ -210,7 +210,7 @@ namespace Framework
                 Debug.WriteLine("Unable to load recorded data " + ex.Message);
             }
 
-            return data_save;
+            return merged;
         }
 
         public void MatchWidgetData(WidgetData sourceData, WidgetData newData)
@@ -316,19 +316,19 @@ namespace Framework
 
             foreach (var item in newData.Children)
             {
-                bool matched = true;
+                bool isNew = true;
                 foreach (var mItem in sourceData.Children)
                 {
                     if (mItem.ID == item.ID)
                     {
                         this.MatchWidgetData(mItem, item);
-                        matched = false;
+                        isNew = false;
                         break;
                     }
 
                 }
 
-                if (matched)
+                if (isNew)
                 {
                     this.newCount++;
                     sourceData.Children.Add(item);
