@@ -725,18 +725,18 @@ namespace Framework
         public void SortList(bool isHoriz)
         {
 
-            List<WidgetData> fChildern  = this.Children;
+            List<WidgetData> sortedChildren  = this.Children;
             List<WidgetData> nanList = new List<WidgetData>();
             if(this.Children != null && this.Children.Count > 0)
             {
                 if (isHoriz)
                 {
-                    fChildern = this.Children.OrderBy(x => x.Left).ToList();
+                    sortedChildren = this.Children.OrderBy(x => x.Left).ToList();
                     nanList = this.Children.FindAll(x => double.IsNaN(x.Left));
                 }
                 else
                 {
-                    fChildern = this.Children.OrderBy(x => x.Top).ToList();
+                    sortedChildren = this.Children.OrderBy(x => x.Top).ToList();
                     nanList = this.Children.FindAll(x => double.IsNaN(x.Top));
                 }
                 if (nanList.Count > 0)
@@ -744,23 +744,23 @@ namespace Framework
                     foreach (var item in nanList)
                     {
                         int index = this.Children.IndexOf(item);
-                        if (fChildern.IndexOf(item) != index)
+                        if (sortedChildren.IndexOf(item) != index)
                         {
-                            fChildern.Remove(item);
-                            if (index == fChildern.Count)
+                            sortedChildren.Remove(item);
+                            if (index == sortedChildren.Count)
                             {
-                                fChildern.Add(item);
+                                sortedChildren.Add(item);
                             }
                             else
                             {
-                                fChildern.Insert(index, item);
+                                sortedChildren.Insert(index, item);
                             }
                         }
                     }
                 }
                 nanList.Clear();
             }
-            this.Children = fChildern;
+            this.Children = sortedChildren;
         }
 
         public Boolean? IsHorizantalContainer()
