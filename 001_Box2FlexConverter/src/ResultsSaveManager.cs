@@ -128,11 +128,11 @@ namespace Box2FlexConverter
                             {
                                 if ((!vmWidget.IsChecked.HasValue || vmWidget.IsChecked.Value) && vmWidget.Children.Count > 0)
                                 {
-                                    SMDirParser klFile = vmWidget.Tag as SMDirParser;
-                                    string path = CopyOriginalSMFiles(klFile);
+                                    SMDirParser smDirParser = vmWidget.Tag as SMDirParser;
+                                    string path = CopyOriginalSMFiles(smDirParser);
                                     if (string.IsNullOrEmpty(path))
                                         continue;
-                                    klFile.SaveFile(path);
+                                    smDirParser.SaveFile(path);
                                 }
                             }
                         }
@@ -146,10 +146,10 @@ namespace Box2FlexConverter
                 {
                     for (int i = 0; i < AppSharedData.ClonedTemplates.Count; i++)
                     {
-                        CodeWidget temp = AppSharedData.ClonedTemplates[i];
+                        CodeWidget clonedTemplate = AppSharedData.ClonedTemplates[i];
                         string directoryName = AppSharedData.ClonedTemplateFolderNames[i];
                         directoryName = directoryName.Substring(directoryName.IndexOf("templates"));
-                        string newID = temp.formID;
+                        string newID = clonedTemplate.formID;
                         string basePath = AppSettings.Settings.jsTargetFolder + Path.DirectorySeparatorChar + "ConvertedFiles";
                         string actualPath = basePath + Path.DirectorySeparatorChar + directoryName;
                         string newPath = actualPath.Replace(".sm", separator + newID + ".sm");
@@ -173,11 +173,11 @@ namespace Box2FlexConverter
                             if (file.Name == prevParent + ".json")
                             {
                                 Destpath = Destpath.Replace(".json", separator + newID + ".json");
-                                TemplateKUID = updateTemplateID(file.FullName, Destpath, prevParent, newID, temp);
+                                TemplateKUID = updateTemplateID(file.FullName, Destpath, prevParent, newID, clonedTemplate);
                             }
                             else
                             {
-                                if (file.Name == temp.ID + ".json")
+                                if (file.Name == clonedTemplate.ID + ".json")
                                 {
                                     Destpath = Destpath.Replace(".json", separator + newID + ".json");
                                 }
@@ -187,10 +187,10 @@ namespace Box2FlexConverter
                         }
                         try
                         {
-                            Prepare2Save(temp);
+                            Prepare2Save(clonedTemplate);
                         }
-                        catch (Exception ex) { Logger.Log(MessageSourceType.Save, MessageType.Error, "Unable to prepare the template " + temp.ID + " for saving. " + ex.Message); }
-                        SaveFile(newPath, temp, prevParent, TemplateKUID, temp.ID);
+                        catch (Exception ex) { Logger.Log(MessageSourceType.Save, MessageType.Error, "Unable to prepare the template " + clonedTemplate.ID + " for saving. " + ex.Message); }
+                        SaveFile(newPath, clonedTemplate, prevParent, TemplateKUID, clonedTemplate.ID);
                     }
                 }
 
@@ -202,9 +202,9 @@ namespace Box2FlexConverter
                 {
                     Logger.Log(MessageSourceType.Save, MessageType.Warning, "Updated JS files are generated but eclipse project is not created with new changes.");
                 }
-                string newPath1 = AppSettings.Settings.jsTargetFolder + Path.DirectorySeparatorChar + AppSettings.Settings.newEclipseProjectName;
+                string newProjectPath = AppSettings.Settings.jsTargetFolder + Path.DirectorySeparatorChar + AppSettings.Settings.newEclipseProjectName;
 
-                UpdateThemes(newPath1 + "\\themes");
+                UpdateThemes(newProjectPath + "\\themes");
                 callback.Invoke();
             }
 
@@ -237,10 +237,10 @@ namespace Box2FlexConverter
                         string[] platforms = new string[] { "android", "iphone", "ipad", "kiosk", "desktopweb", "spa", "spaipad", "spaandroidtablet", "spaan", "spabb", "spaip", "winphone8", "spawinphone8", "spawindowstablet", "tabrcandroid", "windows8" };
                         foreach (var platform in platforms)
                         {
-                            JToken jop = allData[platform];
-                            if (jop is JObject)
+                            JToken platformData = allData[platform];
+                            if (platformData is JObject)
                             {
-                                updateWType(jop as JObject);
+                                updateWType(platformData as JObject);
                             }
                         }
                         File.WriteAllText(file.FullName, allData.ToString());
@@ -439,10 +439,10 @@ namespace Box2FlexConverter
                         {
                             foreach (string evnt in events)
                             {
-                                JToken jkuid1 = allData["ide_" + evnt];
-                                if (jkuid1 != null)
+                                JToken actionKUID = allData["ide_" + evnt];
+                                if (actionKUID != null)
                                 {
-                                    FileInfo[] fileinfos = dir.GetFiles(jkuid1.ToString() + ".json", SearchOption.TopDirectoryOnly);
+                                    FileInfo[] fileinfos = dir.GetFiles(actionKUID.ToString() + ".json", SearchOption.TopDirectoryOnly);
                                     string destFolderPath = AppSettings.Settings.jsTargetFolder + Path.DirectorySeparatorChar + "ConvertedFiles" + Path.DirectorySeparatorChar + "studioactions" + Path.DirectorySeparatorChar + AppSettings.Settings.ChannelType.ToString().ToLower();
 
                                     if (fileinfos.Count() > 0)
@@ -458,8 +458,8 @@ namespace Box2FlexConverter
                                             allData["ide_" + evnt] = newKUID;
 
                                             string jsonFileContent = getJSFileContent(info.FullName);
-                                            JObject allData1 = JObject.Parse(jsonFileContent);
-                                            string newText = allData1.ToString();
+                                            JObject actionData = JObject.Parse(jsonFileContent);
+                                            string newText = actionData.ToString();
                                             newText = newText.Replace(KUIDHelper.getOldKUID(TemplateKUID), TemplateKUID);
                                             newText = newText.Replace(prevKUID, newKUID);
                                             File.WriteAllText(destFilePath + ".json", newText);
@@ -638,8 +638,8 @@ namespace Box2FlexConverter
         {
             try
             {
-                string tempStr = file.FullName.Substring(file.FullName.IndexOf("ConvertedFiles") + 15);
-                string destPath = Path.Combine(targetDir.FullName, tempStr);
+                string relativePath = file.FullName.Substring(file.FullName.IndexOf("ConvertedFiles") + 15);
+                string destPath = Path.Combine(targetDir.FullName, relativePath);
                 file.CopyTo(destPath, true);
             }
             catch (Exception)
