@@ -33,11 +33,11 @@ namespace Box2FlexConverter
                 {
                     Console.WriteLine("Usage :\n EclipseProjectRanamer <targetProjectName> [<Source project directory>]");
                 }
-                DirectoryInfo dir1 = new DirectoryInfo(sourceDirectory);
+                DirectoryInfo directory = new DirectoryInfo(sourceDirectory);
 
-                if (dir1.Exists)
+                if (directory.Exists)
                 {
-                    Rename(dir1, true);
+                    Rename(directory, true);
                 }
             }
             catch (Exception ex)
@@ -55,21 +55,21 @@ namespace Box2FlexConverter
         {
             actualProjName = oldProjectName;
             targetProjectName = targetName;
-            DirectoryInfo dir1 = new DirectoryInfo(sourceDirectory);
-            if (dir1.Exists)
+            DirectoryInfo directory = new DirectoryInfo(sourceDirectory);
+            if (directory.Exists)
             {
-                Rename(dir1, true);
+                Rename(directory, true);
             }
         }
         /// <summary>
         /// Rename project
         /// </summary>
-        /// <param name="dir1"></param>
-        public static void Rename(DirectoryInfo dir1, bool renameProjName = false)
+        /// <param name="directory"></param>
+        public static void Rename(DirectoryInfo directory, bool renameProjName = false)
         {
-            if (dir1.Exists)
+            if (directory.Exists)
             {
-                FileInfo[] files = dir1.GetFiles();   // files
+                FileInfo[] files = directory.GetFiles();   // files
                 foreach (FileInfo f in files)         // iterate through file info array
                 {
                     /*Readonly files are ignored*/
@@ -138,16 +138,16 @@ namespace Box2FlexConverter
                     }
                 }
 
-                DirectoryInfo[] dirs = dir1.GetDirectories();
+                DirectoryInfo[] dirs = directory.GetDirectories();
 
-                foreach (DirectoryInfo f in dirs)
+                foreach (DirectoryInfo subDirectory in dirs)
                 {
                     try
                     {
-                        if (f.Name.Contains(actualProjName))
+                        if (subDirectory.Name.Contains(actualProjName))
                         {
-                            string path = f.Parent.FullName + Path.DirectorySeparatorChar + f.Name.Replace(actualProjName, targetProjectName);
-                            f.MoveTo(path);
+                            string path = subDirectory.Parent.FullName + Path.DirectorySeparatorChar + subDirectory.Name.Replace(actualProjName, targetProjectName);
+                            subDirectory.MoveTo(path);
                         }
                     }
                     catch (Exception ex)
@@ -155,7 +155,7 @@ namespace Box2FlexConverter
                         Console.WriteLine(ex.Message);
                         hasErrors = true;
                     }
-                    Rename(f, renameProjName);
+                    Rename(subDirectory, renameProjName);
                 }
             }
         }
