@@ -47,14 +47,14 @@ namespace Box2FlexConverter
         {
             if (WidgetEventsList == null)
                 LoadWidgetEventsList();
-            string[] t;
-            WidgetEventsList.TryGetValue(wType,out t);
-            if(t == null)
+            string[] eventNames;
+            WidgetEventsList.TryGetValue(wType,out eventNames);
+            if(eventNames == null)
             {
                 Console.WriteLine("**** getEventList not found for widget " + wType);
                 return null;    
             }
-            return t.ToList();
+            return eventNames.ToList();
         }
 
         public static string generateKUID()
