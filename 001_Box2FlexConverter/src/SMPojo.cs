@@ -82,13 +82,13 @@ namespace Box2FlexConverter
             XMLdoc = new XmlDocument();
             try
             {
-                var xmlNode = Path.Combine(smDirInfo.FullName, FormName);
-                if (!File.Exists(xmlNode) && AppSettings.CommandLineArgs == null)
+                var formFilePath = Path.Combine(smDirInfo.FullName, FormName);
+                if (!File.Exists(formFilePath) && AppSettings.CommandLineArgs == null)
                 {
                     MessageBox.Show("File doesn't exist. Please chose a valid Lordevel form file.");
                     return false;
                 }
-                byte[] buffer = File.ReadAllBytes(xmlNode);
+                byte[] buffer = File.ReadAllBytes(formFilePath);
                 XmlDictionaryReader reader = JsonReaderWriterFactory.CreateJsonReader(buffer, XmlDictionaryReaderQuotas.Max);
                 reader.Read();
                 XMLdoc.LoadXml(reader.ReadOuterXml());
@@ -180,10 +180,10 @@ namespace Box2FlexConverter
 				for (int i = 0; i < childrenList.Count; i++)
 				{
 					var fileName = childrenList[i].InnerText + ".json";
-					var typoofWidget = node.SelectSingleNode("wType").InnerText;
+					var widgetType = node.SelectSingleNode("wType").InnerText;
 					string id = string.Empty;
 					string path = Path.Combine(smDirInfo.FullName,widgetPath, fileName);
-					if (typoofWidget == "TabPane")
+					if (widgetType == "TabPane")
 					{
 						id = "__" + node.SelectSingleNode("id").InnerText + "__";
 						path = Path.Combine(smDirInfo.FullName, id, fileName);
@@ -200,14 +200,14 @@ namespace Box2FlexConverter
 					doc.LoadXml(reader.ReadOuterXml());
 					var cNodeList = doc.ChildNodes;
 
-					var childWidget = typoofWidget == "TabPane" ? GetNodeInfo(cNodeList[0], id) : GetNodeInfo(cNodeList[0], widgetPath);
+					var childWidget = widgetType == "TabPane" ? GetNodeInfo(cNodeList[0], id) : GetNodeInfo(cNodeList[0], widgetPath);
 					childWidget.OldIndex = i;
 					Widget.AddChild(childWidget);
 					childWidget.SetParent(Widget);
 					AllWidgetCtors.Add(childWidget);
 
                     // All widgetIndData
-                    allImpDataOfWidget.Add(new WidgetIndData(path, childWidget.ID, childWidget.Type, fileName, Path.Combine(smDirInfo.FullName, widgetPath, node.SelectSingleNode("id").InnerText + ".json"), node.SelectSingleNode("id").InnerText, typoofWidget, node.SelectSingleNode("id").InnerText + ".json", (widgetPath != "" || typoofWidget == "Tab" || typoofWidget == "TabPane") ? true : false));
+                    allImpDataOfWidget.Add(new WidgetIndData(path, childWidget.ID, childWidget.Type, fileName, Path.Combine(smDirInfo.FullName, widgetPath, node.SelectSingleNode("id").InnerText + ".json"), node.SelectSingleNode("id").InnerText, widgetType, node.SelectSingleNode("id").InnerText + ".json", (widgetPath != "" || widgetType == "Tab" || widgetType == "TabPane") ? true : false));
                  }
                 return Widget;
 			}
