@@ -118,7 +118,7 @@ namespace Box2FlexConverter
                                 RootNode = GetNodeInfo(childrenList[0]);
                                 if (RootNode != null && RootNode.Children.Count > 0)
                                 {
-                                    CodeWidget rootContainer = (CodeWidget)RootNode.Children[0];
+                                    CodeWidget rootContainer = RootNode.Children[0];
                                     if (rootContainer.Type == "FlexContainer")
                                     {
                                         if (AppSharedData.TemplatesTobeCloned.Contains(rootContainer.ID))
@@ -144,7 +144,7 @@ namespace Box2FlexConverter
                 
                 if (IsTemplateFile && RootNode.Children.Count > 0)
                 {
-                    CodeWidget rootContainer = (CodeWidget)RootNode.Children[0];
+                    CodeWidget rootContainer = RootNode.Children[0];
                     if (rootContainer.Type == "FlexContainer")
                     {
                         bool shallConvert = true;
