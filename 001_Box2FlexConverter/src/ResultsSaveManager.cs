@@ -343,8 +343,7 @@ namespace Box2FlexConverter
                 return result;
             }
 
-            result = SaveFiles(filePath, template, prevParent, TemplateKUID, actualTemplateID);
-            return result;
+            return SaveFiles(filePath, template, prevParent, TemplateKUID, actualTemplateID);
         }
 
         private bool SaveFiles(string filePath, CodeWidget item, string prevParent, string TemplateKUID, string actualTemplateID)

@@ -26,9 +26,7 @@ namespace Framework
 
         public Property Clone()
         {
-            Property property = new Property(this.Key, this.Value);
-
-            return property;
+            return new Property(this.Key, this.Value);
         }
     }
 
@@ -620,8 +618,7 @@ namespace Framework
             {
             foreach (Property property in this.properties)
             {
-                    Property pClone = property.Clone();
-                    widgetData.properties.Add(pClone);
+                    widgetData.properties.Add(property.Clone());
                 }
             }
 
