@@ -127,7 +127,7 @@ namespace Box2FlexConverter
                         if (f.Name.Contains(actualProjName) && f.Extension != ".js")
                         {
                             string newFileName = f.Name.Replace(actualProjName, targetProjectName);
-                            FileInfo newFile = f.CopyTo(f.Directory.FullName + Path.DirectorySeparatorChar + newFileName, true);
+                            f.CopyTo(f.Directory.FullName + Path.DirectorySeparatorChar + newFileName, true);
                             f.Delete();
                         }
                     }

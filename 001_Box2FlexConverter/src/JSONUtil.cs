@@ -95,7 +95,6 @@ namespace Box2FlexConverter
                 StringBuilder sb = new StringBuilder();
                 sb.Append("{");
                 sb.AppendLine();
-                string propVal = property.ToString();
                 if(property.ToString().Contains(" \"type\": \"ref\""))
                     sb.Append(" \"type\": \"ref\",");
                 else

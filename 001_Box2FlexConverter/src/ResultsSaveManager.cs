@@ -499,7 +499,6 @@ namespace Box2FlexConverter
                 JSWidget widgetJS = widgetXML.Tag as JSWidget;
                 if (widgetJS != null)
                 {
-                    Framework.WidgetData mData = widgetJS.MatchedData;
                     fileContent = fileContent.Replace(widgetJS.CtorDeclaration, widgetJS.NewCtorDeclaration);
                 }
 
