@@ -110,10 +110,10 @@ namespace Box2FlexConverter
                 
                 if(propertyValue.ToString().Contains("\"value\""))
                 {
-                    string propVal1 = propertyValue.ToString();
-                    propVal1 = propVal1.Substring(propVal1.IndexOf("\"value\"") + 7);
-                    propVal1 = propVal1.Replace(":", "").Replace("}", "").Trim();
-                    propertyValue = propVal1;
+                    string valueText = propertyValue.ToString();
+                    valueText = valueText.Substring(valueText.IndexOf("\"value\"") + 7);
+                    valueText = valueText.Replace(":", "").Replace("}", "").Trim();
+                    propertyValue = valueText;
                 }
 
                 if (propertyValue.ToString() == "\"\"")

@@ -59,9 +59,9 @@ namespace Box2FlexConverter
                     {
                         Logger.Log(MessageSourceType.Conversion, MessageType.Information, "Applying matches for all code widgets is started for file " + fileName);
 
-                        foreach (CodeWidget widg in newFileWidget.RootWidgetCtors.Values)
+                        foreach (CodeWidget rootWidget in newFileWidget.RootWidgetCtors.Values)
                         {
-                            Prepare2Save(widg);
+                            Prepare2Save(rootWidget);
                         }
 
                         Logger.Log(MessageSourceType.Conversion, MessageType.Information, "Applying matches for all code widgets is completed for file " + fileName);
@@ -255,11 +255,11 @@ namespace Box2FlexConverter
         private bool updateWType(JObject data)
         {
             bool change = false;
-            JToken jt = data["wType"];
+            JToken wTypeToken = data["wType"];
 
-            if (jt != null && jt is JValue)
+            if (wTypeToken != null && wTypeToken is JValue)
             {
-                var value = (jt as JValue).Value;
+                var value = (wTypeToken as JValue).Value;
                 if (value.ToString() == "HBox" || value.ToString() == "VBox")
                 {
                     data["wType"] = "FlexContainer";
