@@ -112,7 +112,7 @@ namespace Box2FlexConverter
             }));
         }
 
-    private void Button_Click_1(object sender, RoutedEventArgs e)
+    private void btnRemoveFile_Click(object sender, RoutedEventArgs e)
     {
 
     }
