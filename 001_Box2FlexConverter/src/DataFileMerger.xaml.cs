@@ -52,43 +52,43 @@ namespace Box2FlexConverter
             //Display save file dialog box.
             if (dlg.ShowDialog() == true)
             {
-                tbxJSTargetFileName.Text = dlg.FileName;
+                tbxTargetFileName.Text = dlg.FileName;
             }
         }
 
         private void btnMerge_Click(object sender, RoutedEventArgs e)
         {
-            targetFileName = tbxJSTargetFileName.Text;
+            targetFileName = tbxTargetFileName.Text;
             if (String.IsNullOrEmpty(targetFileName))
             {
                 MessageBox.Show("Please provide valid target widget data file to continue " + targetFileName, "Widget data load error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
             else
             {
-                DelegateLauncher.RunAsync(new Action(() => LoadWidgetFileAsync()));
+                DelegateLauncher.RunAsync(new Action(() => MergeWidgetDataFiles()));
 
 
             }
         }
 
-        private void LoadWidgetFileAsync()
+        private void MergeWidgetDataFiles()
         {
             List<Framework.AppData> widgetDataList = new List<Framework.AppData>();
             bool saved = false;
             foreach (var fileName in Dispatcher.Invoke(() => AllFiles.ToList()))
             {
-                Framework.AppData tempData = new Framework.AppData();
-                if(!tempData.Load(fileName) && !(tempData.AllWidgets.Count > 0))
+                Framework.AppData fileData = new Framework.AppData();
+                if(!fileData.Load(fileName) && !(fileData.AllWidgets.Count > 0))
                 {
                     
-                    tempData = null;
+                    fileData = null;
                     DelegateLauncher.RunAsyncOnUI(new Action( () =>{
                         MessageBox.Show("Widget data is not loaded. May be file is corrupt. Please provide valid widget data file to continue " + fileName, "Widget data load error", MessageBoxButton.OK, MessageBoxImage.Hand); }));
                     
                 }
                 else
                 {
-                    widgetDataList.Add(tempData);
+                    widgetDataList.Add(fileData);
                 }
             }
 
