@@ -29,19 +29,19 @@ namespace Box2FlexConverter
             Log(messageSource, messageType, message, SourcePlatformName.Conversion);
         }
 
-        public static void Log(MessageSourceType messageSource, MessageType messageType, string message, SourcePlatformName SourcePlatformName)
+        public static void Log(MessageSourceType messageSource, MessageType messageType, string message, SourcePlatformName platformName)
         {
-            Debug.WriteLine(DateTime.Now.ToString() + "\t" + messageSource.ToString() + "\t" + messageType.ToString() + "\t" + SourcePlatformName.ToString() + "\t" + message);
+            Debug.WriteLine(DateTime.Now.ToString() + "\t" + messageSource.ToString() + "\t" + messageType.ToString() + "\t" + platformName.ToString() + "\t" + message);
 
             DelegateLauncher.RunAsyncOnUI(() =>
             {
-                LogDataItem obj = new LogDataItem();
-                obj.MessageType = messageType;
-                obj.MessageSource = messageSource;
-                obj.LogText = message;
-                obj.PlatformName = SourcePlatformName;
-                obj.LogTime = DateTime.Now.ToString();
-                LogViewerControl.LogDataItems.Add(obj);
+                LogDataItem item = new LogDataItem();
+                item.MessageType = messageType;
+                item.MessageSource = messageSource;
+                item.LogText = message;
+                item.PlatformName = platformName;
+                item.LogTime = DateTime.Now.ToString();
+                LogViewerControl.LogDataItems.Add(item);
             });
         }
     }
