@@ -30,8 +30,7 @@ namespace Box2FlexConverter
                     {
                         for (int i = 0; i < rk.ValueCount; i++)
                         {
-                            string rkname = rk.GetValue(i.ToString()) as string;
-                            projects.Add(rkname);
+                            projects.Add(rk.GetValue(i.ToString()) as string);
                         }
                     }
                     return projects;
@@ -74,8 +73,7 @@ namespace Box2FlexConverter
                         {
                             if (i == 10)
                                 break;
-                            string projpath = mruList[i];
-                            rk.SetValue(i.ToString(), projpath, RegistryValueKind.String);
+                            rk.SetValue(i.ToString(), mruList[i], RegistryValueKind.String);
                         }
                     }
                 }
@@ -119,9 +117,6 @@ namespace Box2FlexConverter
         {
             try
             {
-                string widgetDataFilePath = string.Empty;
-                string sourceCodeRootPath = string.Empty;
-                string jsTargetFolderName = string.Empty;
                 if(!string.IsNullOrEmpty(currentPlatform))
                 {
                     RegistryKey rk = Registry.CurrentUser;
@@ -176,8 +171,7 @@ namespace Box2FlexConverter
 
                 if (rk != null)
                 {
-                    string wpath = widgetDataFilePath;
-                    rk.SetValue("WidgetDataFilePath", wpath, RegistryValueKind.String);
+                    rk.SetValue("WidgetDataFilePath", widgetDataFilePath, RegistryValueKind.String);
                     rk.SetValue("SourceCodePath", sourceCodeRootPath_, RegistryValueKind.String);
                     rk.SetValue("JSTargetFolderName", jsTargetFolderName, RegistryValueKind.String);
                 }
