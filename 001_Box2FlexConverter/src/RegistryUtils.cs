@@ -145,7 +145,7 @@ namespace Box2FlexConverter
             return null;
         }
 
-        public static bool SetAppPath(string platformName, string widgetDataFilePath, string sourceCodeRootPath_, string jsTargetFolderName)
+        public static bool SetAppPath(string platformName, string widgetDataFilePath, string sourceCodeRootPath, string jsTargetFolderName)
         {
             bool retVal = true;
             try
@@ -172,7 +172,7 @@ namespace Box2FlexConverter
                 if (rk != null)
                 {
                     rk.SetValue("WidgetDataFilePath", widgetDataFilePath, RegistryValueKind.String);
-                    rk.SetValue("SourceCodePath", sourceCodeRootPath_, RegistryValueKind.String);
+                    rk.SetValue("SourceCodePath", sourceCodeRootPath, RegistryValueKind.String);
                     rk.SetValue("JSTargetFolderName", jsTargetFolderName, RegistryValueKind.String);
                 }
             }
