@@ -252,7 +252,7 @@ namespace Box2FlexConverter
         // Parse file type, NA unless RK project selected
         public ParseFileType ParseFileType = ParseFileType.KL;
         // Project types selected
-        public int ProjectType = 73;
+        public int ProjectType = Box2FlexConverter.ProjectType.HCG;
         // Evaluate whether application should be converted to flexicontent
         public bool Is90FlexApp = false;
         // Goes hand-in -hand with boxConversionType
