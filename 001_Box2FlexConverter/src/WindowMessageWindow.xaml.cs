@@ -21,12 +21,12 @@ namespace Box2FlexConverter
             lblAnalysis.Text = string.Empty;
             if(listViewMessageWindow.SelectedItem != null && listViewMessageWindow.SelectedItem is RiskyReference)
             {
-                RiskyReference rr = listViewMessageWindow.SelectedItem as RiskyReference;
-                if (!string.IsNullOrEmpty(rr.Analysis))
+                RiskyReference riskyReference = listViewMessageWindow.SelectedItem as RiskyReference;
+                if (!string.IsNullOrEmpty(riskyReference.Analysis))
                 {
                     splitter.Visibility = Visibility.Visible;
                     lblAnalysis.Visibility = Visibility.Visible;
-                    lblAnalysis.Text = rr.Analysis;
+                    lblAnalysis.Text = riskyReference.Analysis;
                     
                 }
                 
