@@ -14,7 +14,7 @@ namespace Box2FlexConverter
     {
         CodeWidget codewidget_ = null;
         string selectedType = null;
-        Framework.WidgetData tempMatchWidget = null;
+        Framework.WidgetData shownWidgetData = null;
         Framework.WidgetData matchedWidget = null;        
 
         public OrphonDataWidgetsWindow(CodeWidget codewidget)
@@ -75,18 +75,18 @@ namespace Box2FlexConverter
             {
                 detailsWidgetData.Visibility = Visibility.Visible;
                 tbxWidgetData.Text = XMLViewerDemoApplication.GetWidgetData2Show(wdata);
-                tempMatchWidget = wdata;
+                shownWidgetData = wdata;
             }
             else
             {
                 detailsWidgetData.Visibility = Visibility.Hidden;
                 tbxWidgetData.Text = string.Empty;
-                tempMatchWidget = null;
+                shownWidgetData = null;
             }
         }
         private void btnMatch_Click(object sender, RoutedEventArgs e)
         {
-            matchedWidget = tempMatchWidget;
+            matchedWidget = shownWidgetData;
 
             DialogResult = MatchSelectedWidget();
 
@@ -149,10 +149,10 @@ namespace Box2FlexConverter
                     WidgetsFile wfile = AppSharedData.applicationWidgets.File2Widgets[fpath];
                     if (wfile != null)
                     {
-                        CodeWidget cdeWid = wfile.AllWidgetCtors.Find(x => x.MatchedData == widgetData.Parent);
-                        if (cdeWid != null)
+                        CodeWidget parentWidget = wfile.AllWidgetCtors.Find(x => x.MatchedData == widgetData.Parent);
+                        if (parentWidget != null)
                         {
-                            codewidget_.Parent = cdeWid;
+                            codewidget_.Parent = parentWidget;
                             return true;
                         }
                     }
