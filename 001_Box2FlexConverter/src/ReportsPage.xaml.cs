@@ -42,9 +42,9 @@ namespace Box2FlexConverter
     {
         public MyReports AllReports { get; set; }
 
-        public ReportsPage(MyReports reps)
+        public ReportsPage(MyReports reports)
         {
-            AllReports = reps;
+            AllReports = reports;
             InitializeComponent();
 
             ShowReports();
@@ -61,7 +61,7 @@ namespace Box2FlexConverter
             repJSWidgetsSummary.DataContext = AllReports.JSWidgetsSummary.MyValue; 
         }
 
-        private void btnCloseRepports_Click(object sender, RoutedEventArgs e)
+        private void btnCloseReports_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
