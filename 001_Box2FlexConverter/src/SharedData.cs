@@ -79,7 +79,7 @@ namespace Box2FlexConverter
             return base.ToString();
         }
 
-        public void GetAllDotReferences()
+        public void InitializeAllBoxRefs()
         {
             if (allBoxRefs.Count > 0)
                 return;

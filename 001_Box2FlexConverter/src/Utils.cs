@@ -136,7 +136,7 @@ namespace Box2FlexConverter
         /// <summary>
         /// Finds in a code snippet of the file (an action of a .kl form) the references to the properties
         /// of the box layout that flex widgets do not have (widget.margin, widget.containerWeight ...,
-        /// see RiskyReference.GetAllDotReferences) and adds one RiskyReference for each to
+        /// see RiskyReference.InitializeAllBoxRefs) and adds one RiskyReference for each to
         /// AppSharedData.AllRiskyReferences. The value of a reference is the text assigned to it (empty
         /// when the property is only read); a margin array [left, top, right, bottom] gives its four
         /// values joined by '.', as AppConverter.AnalyzeRiskyReferences reads them.
@@ -146,7 +146,7 @@ namespace Box2FlexConverter
             if (string.IsNullOrEmpty(text))
                 return;
 
-            new RiskyReference().GetAllDotReferences();
+            new RiskyReference().InitializeAllBoxRefs();
             // The longest names first, so that containerHeightReference is not read as containerHeight
             IEnumerable<string> names = RiskyReference.allBoxRefs.OrderByDescending(x => x.Length).Select(x => Regex.Escape(x));
             Regex referenceRegex = new Regex(@"(?<![\w$.])(?<ref>[A-Za-z_$][\w$]*(?:\.[A-Za-z_$][\w$]*)*)\.(?<prop>" + string.Join("|", names) + @")\b(?:\s*=(?!=)\s*(?<value>[^;\r\n]*))?");
