@@ -28,8 +28,8 @@ namespace Box2FlexConverter
             PlatformSettings newItem = new PlatformSettings()
             {
                 DisplayName = "None",
-                Name = "defaults",
-                OverrideName = "default_override",
+                Name = DefaultName,
+                OverrideName = DefaultOverrideName,
                 Channel = ChannelType.Mobile ,
                 RendererName = ""
             };
