@@ -760,7 +760,7 @@ namespace Framework
             this.Children = sortedChildren;
         }
 
-        public Boolean? IsHorizantalContainer()
+        public Boolean? IsHorizontalContainer()
         {
             if (this.Properties.Count > 0)
             {
@@ -813,7 +813,7 @@ namespace Framework
         {
             if (this.Children != null && this.Children.Count > 1)
             {
-                Boolean? containerType = IsHorizantalContainer();
+                Boolean? containerType = IsHorizontalContainer();
                 if(containerType != null)
                 {
                     SortList(containerType.Value);
