@@ -285,7 +285,7 @@ public partial class WidgetData
     }
 
 
-    public bool? IsHorizantalContainer()
+    public bool? IsHorizontalContainer()
     {
 
         if (this.Properties.Count > 0)
@@ -348,7 +348,7 @@ public partial class WidgetData
         //sort the children
         if (Children != null && Children.Count > 1)
         {
-            var isHoriz = IsHorizantalContainer();
+            var isHoriz = IsHorizontalContainer();
             if (isHoriz != null)
             {
                 SortList((bool)isHoriz);
