@@ -12,7 +12,7 @@ namespace Box2FlexConverter
     partial class JSONUtil
     {
         static bool ignoreSkin = false;
-        private static string[] posAndDimesions = new string[] { "_height_", "_width_", "_top_", "_left_", "_right_", "_bottom_", "_minheight_", "_maxheight_", "_minwidth_", "_maxwidth_", "minheight", "maxheight", "minwidth", "maxwidth", "centerx", "centery", "_rowwidth_","_rowheight_" };
+        private static string[] posAndDimensions = new string[] { "_height_", "_width_", "_top_", "_left_", "_right_", "_bottom_", "_minheight_", "_maxheight_", "_minwidth_", "_maxwidth_", "minheight", "maxheight", "minwidth", "maxwidth", "centerx", "centery", "_rowwidth_","_rowheight_" };
 
         static bool ignoreLayoutType = false;
         static string PropertyName = "";
@@ -90,7 +90,7 @@ namespace Box2FlexConverter
                 }
             }
 
-            if (posAndDimesions.Contains(property.Name))
+            if (posAndDimensions.Contains(property.Name))
             {
                 StringBuilder sb = new StringBuilder();
                 sb.Append("{");
@@ -302,7 +302,7 @@ namespace Box2FlexConverter
             }
 
             object propertyValue = GetPropertyValue1(property);
-            if (posAndDimesions.Contains(property.Name))
+            if (posAndDimensions.Contains(property.Name))
             {
                 StringBuilder sb = new StringBuilder();
                 sb.Append("{");

@@ -72,7 +72,7 @@ namespace Box2FlexConverter
                 type = typeToken.ToString();
 
             // For GetNodeInfo1, a position or dimension of the widget itself (a member of the root object)
-            bool isWidgetPosition = forNodeInfo1 && posAndDimesions.Contains(property.Name) && property.Parent != null && property.Parent.Parent == null;
+            bool isWidgetPosition = forNodeInfo1 && posAndDimensions.Contains(property.Name) && property.Parent != null && property.Parent.Parent == null;
             if (isWidgetPosition && node != null && (type == null || type == "object"))
             {
                 string positionType = null;
