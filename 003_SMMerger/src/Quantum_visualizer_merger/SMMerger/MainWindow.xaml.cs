@@ -45,7 +45,7 @@ namespace SMMerger
             StartMerger(new string[] { sourceDir, referenceDir });
 
         }
-        static string[] posAndDimesions = new string[] { "_height_", "_width_", "_top_", "_left_", "_right_", "_bottom_","centerx","centery"};
+        static string[] posAndDimensions = new string[] { "_height_", "_width_", "_top_", "_left_", "_right_", "_bottom_","centerx","centery"};
         private void StartMerger(string[] args)
         {
             bool shouldClose = true;
@@ -233,7 +233,7 @@ namespace SMMerger
             if (tabpaneIdnew  is JValue && tabpaneId == null)
                 srcjsonObject["tabpaneId"] =  tabpaneIdnew;
 
-            foreach (String param in posAndDimesions)
+            foreach (String param in posAndDimensions)
                 ResetValues(srcjsonObject, dstjsonObject, param);
 
             ResetValues(srcjsonObject, dstjsonObject, "_skin_");
