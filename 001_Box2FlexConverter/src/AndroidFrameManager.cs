@@ -504,7 +504,7 @@ namespace Box2FlexConverter
                                 if (dataWidget.Margin.Bottom != 0) bottom = (100 * dataWidget.Margin.Bottom) / parent.MatchedData.Height;
                                 if (dataWidget.Top != 0)
                                 {
-                                    var totalTop = getPreviouseChildHeight(dataWidget);
+                                    var totalTop = getPreviousChildHeight(dataWidget);
                                     top = (100 * (dataWidget.Top - totalTop)) / parent.MatchedData.Height;
                                 }
                             }
@@ -514,7 +514,7 @@ namespace Box2FlexConverter
                                 if (dataWidget.Margin.Right != 0) right = (100 * dataWidget.Margin.Right) / parent.MatchedData.Width;
                                 if (dataWidget.Left != 0)
                                 {
-                                    var totalLeft = getPreviouseChildWidth(dataWidget);
+                                    var totalLeft = getPreviousChildWidth(dataWidget);
                                     left = (100 * (dataWidget.Left - totalLeft)) / parent.MatchedData.Width;
                                 }
                                 switch (orientY)
@@ -625,7 +625,7 @@ namespace Box2FlexConverter
                                 if (dataWidget.Margin.Bottom != 0) bottom = (AppSettings.Settings.referenceHeight * dataWidget.Margin.Bottom) / ScreenHeight;
                                 if (dataWidget.Top != 0)
                                 {
-                                    var totalTop = getPreviouseChildHeight(dataWidget);
+                                    var totalTop = getPreviousChildHeight(dataWidget);
                                     top = dataWidget.Top - totalTop;
                                     if (!codeWidget.ChangedProps.ContainsKey("Top"))
                                     {
@@ -653,7 +653,7 @@ namespace Box2FlexConverter
                                     if (dataWidget.Margin.Right != 0) right = (AppSettings.Settings.referenceWidth * dataWidget.Margin.Right) / ScreenWidth;
                                     if (dataWidget.Left != 0)
                                     {
-                                        var totalLeft = getPreviouseChildWidth(dataWidget);
+                                        var totalLeft = getPreviousChildWidth(dataWidget);
                                         left = dataWidget.Left - totalLeft;
                                         if (!codeWidget.ChangedProps.ContainsKey("Left"))
                                         {
@@ -1154,7 +1154,7 @@ namespace Box2FlexConverter
             }
             
         }
-        double getPreviouseChildWidth(Framework.WidgetData dataWidget)
+        double getPreviousChildWidth(Framework.WidgetData dataWidget)
         {
             var widthC = 0.0;
             var parent = dataWidget.Parent;
@@ -1170,7 +1170,7 @@ namespace Box2FlexConverter
             }
             return widthC;
         }
-        double getPreviouseChildHeight(Framework.WidgetData dataWidget)
+        double getPreviousChildHeight(Framework.WidgetData dataWidget)
         {
             var heightC = 0.0;
             var parent = dataWidget.Parent;

@@ -93,8 +93,8 @@ namespace Box2FlexConverter
 
                     //For Widget Height calculation based in previous widget
                     #region Previous Widgets Height consideration
-                    double previousChildHeight = getPreviouseChildHeight(parent, dataWidget);//Previsows form widgets height 
-                    double previousChildWidth = getPreviouseChildWidth(parent, dataWidget);//Previous form widgets width
+                    double previousChildHeight = getPreviousChildHeight(parent, dataWidget);//Previsows form widgets height 
+                    double previousChildWidth = getPreviousChildWidth(parent, dataWidget);//Previous form widgets width
                     if (dataWidget.Top - previousChildHeight >= 0)
                     {
                         if (dataWidget.Top != 0)
@@ -131,8 +131,8 @@ namespace Box2FlexConverter
                 if (parent != null)
                 {
                     //For Widget Height calculation based in previous widget
-                    double previousChildHeight = getPreviouseChildHeight(parent, dataWidget);//Previsows form widgets height 
-                    double previousChildWidth = getPreviouseChildWidth(parent, dataWidget);//Previous form widgets width
+                    double previousChildHeight = getPreviousChildHeight(parent, dataWidget);//Previsows form widgets height 
+                    double previousChildWidth = getPreviousChildWidth(parent, dataWidget);//Previous form widgets width
                     if (dataWidget.Top - previousChildHeight >= 0)
                     {
                         if (dataWidget.Top != 0)
@@ -189,7 +189,7 @@ namespace Box2FlexConverter
         }
 
         #region For Widget Height calculation based in previous widget
-        private double getPreviouseChildWidth(Framework.WidgetData refParent, Framework.WidgetData dataWidget)
+        private double getPreviousChildWidth(Framework.WidgetData refParent, Framework.WidgetData dataWidget)
         {
             double childWidth = 0;
             if (refParent.ID != dataWidget.ID)
@@ -205,7 +205,7 @@ namespace Box2FlexConverter
             return childWidth;
         }
 
-        private double getPreviouseChildHeight(Framework.WidgetData refParent, Framework.WidgetData dataWidget)
+        private double getPreviousChildHeight(Framework.WidgetData refParent, Framework.WidgetData dataWidget)
         {
             double childHeight = 0;
             if (refParent.ID != dataWidget.ID)
